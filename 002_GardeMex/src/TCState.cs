@@ -1,0 +1,25 @@
+using System;
+
+namespace GardeMex
+{
+    /// <summary>
+    /// Serializable so the run state can be saved and read back when a run is resumed.
+    /// </summary>
+    [Serializable]
+    public class TCState
+    {
+        public String CurrentProtocolFile;
+        public BioMarkInstruction CurrentInstruction;
+        public SetTemperatureInstruction LastSetTemperatureInstruction;
+        public DateTime RecordTime;
+        public bool WasHolding;
+        public double HoldingTemperature;
+
+        public TCState()
+        {
+            CurrentProtocolFile = null;
+            CurrentInstruction = null;
+            LastSetTemperatureInstruction = null;
+        }
+    }
+}
