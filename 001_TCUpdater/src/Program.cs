@@ -47,7 +47,7 @@ namespace TCUpdater
 					string hexbootPath = args[3].Trim();
 					string hexfwPath = args[4].Trim();
 
-					serial = new SerialPortBootInterface(port, baudRate);
+					serial = new SerialPortBootInterface(baudRate, port);
 					serial.ProgramProgressUpdated += new EventHandler(serial_ProgramProgressUpdated);
 					SetOperationProgress(0);
 					serial.Open();
