@@ -3,14 +3,14 @@ namespace FirmwareInterface
     /// <summary>
     /// Unknown is 2, after the explicit Off and On values, so its value is not the default zero.
     /// </summary>
-    public enum VacuumStates { Unknown = 2, Off = 0, On = 1 };
-    public enum TempControllerPowerStates { Unknown = 2, Off = 0, On = 1 };
+    public enum VacuumStates { Unknown = 2, Off = 0, On = 1, UNKOWN = Unknown, FORCE_OFF = Off, FORCE_ON = On };
+    public enum TempControllerPowerStates { Unknown = 2, Off = 0, On = 1, UNKNOWN = Unknown, OFF = Off, ON = On };
 
     /// <summary>
     /// Gaps in the values, so only these exact numbers are valid.
     /// </summary>
-    public enum TempControllerMode { Off = 0, FanOnly = 1, SteadyState = 4, Burn = 7, Full = 10 };
-    public enum TempControllerDisplayMode { Nothing, Direct,Simulated}; // Nothing would mean no change  made when switching modes , direct when switching to direct and simulated when switching to simulated.
+    public enum TempControllerMode { Off = 0, FanOnly = 1, SteadyState = 4, Burn = 7, Full = 10, OFF = Off, FAN_ONLY = FanOnly, FULL = Full };
+    public enum TempControllerDisplayMode { Nothing, Direct,Simulated, NONE = Nothing, DIRECT_TEMPERATURES = Direct, SIMULATED = Simulated}; // Nothing would mean no change  made when switching modes , direct when switching to direct and simulated when switching to simulated.
 
     public enum CommandMessageStates { Running, Error, Done }
 

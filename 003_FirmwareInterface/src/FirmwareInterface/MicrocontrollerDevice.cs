@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Collections.Generic;
-using DotNetSupport;
 
 namespace FirmwareInterface
 {
@@ -138,6 +137,14 @@ namespace FirmwareInterface
             messageHandler.MessageReceived += new MessageReceivedEventHandler(messageHandler_MessageReceived);
 
 
+        }
+
+        /// <summary>
+        /// Lets a device apply its configured timeouts (AckTimeout, CommandTimeout).
+        /// </summary>
+        protected SyncCommandMessageHandler MessageHandler
+        {
+            get { return messageHandler; }
         }
 
         private void messageHandler_MessageReceived(object sender, MessageEventArgs e)
@@ -437,18 +444,17 @@ namespace FirmwareInterface
         public void SetHeaterFactors(int index, decimal A, decimal B, decimal C)
         {
             // A quadratic is replaced by the line through its values at 25 and 60 degrees, with A
-            // becoming zero. The fit uses only A and B, so the incoming C is dropped.
+            // becoming zero.
             if (A != 0)//the controller requires R25 and R60 instead of A B C
             {
-                decimal r25 = A * 25 * 25 + B * 25;
-                decimal r60 = A * 60 * 60 + B * 60;
+                decimal r25 = A * 25 * 25 + B * 25 + C;
+                decimal r60 = A * 60 * 60 + B * 60 + C;
 
                 decimal ANew = 0;
                 // Example: A=0.001, B=0.1 gives r25=3.125, r60=9.6, so BNew = 6.475 / 35 = 0.185.
                 decimal BNew = (r60 - r25) / (60 - 25);
-                // CNew subtracts BNew times 60 from the 25-degree value; with the numbers above
-                // that is 3.125 − 11.1 = −7.975.
-                decimal CNew = r25 - BNew * 60;
+                // The line's intercept: with the numbers above 3.125 − 4.625 = −1.5.
+                decimal CNew = r25 - BNew * 25;
 
                 A = ANew;
                 B = BNew;

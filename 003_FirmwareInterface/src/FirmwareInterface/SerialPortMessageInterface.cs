@@ -24,6 +24,7 @@ namespace FirmwareInterface
         private char[] receiveBuffer;
         private int currentMessageBufferIndex;
         private Thread transmitThread;
+        private Thread receiveThread;
         private OpenNETCF.Threading.EventWaitHandle abortEvent;
         private bool doAbort;
 
@@ -54,7 +55,6 @@ namespace FirmwareInterface
         {
             this.portNumber = portNumber;
             serialPort = new SerialPort(portNumber, speed, Parity.None, 8, StopBits.One);
-            serialPort.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
             // A Read that finds no data gives up after 500 ms.
             serialPort.ReadTimeout = 500;     // ms
             serialPort.WriteTimeout = 2000;   // ms
@@ -83,6 +83,9 @@ namespace FirmwareInterface
 
             transmitThread = new Thread(new ThreadStart(TransmitThread));
             transmitThread.Start();
+            receiveThread = new Thread(new ThreadStart(ReceiveThread));
+            receiveThread.IsBackground = true;
+            receiveThread.Start();
         }
 
         /// <summary>
@@ -96,6 +99,7 @@ namespace FirmwareInterface
             abortEvent.Set();
             transmitThread.Abort();
             transmitThread.Join();
+            receiveThread.Join();
 
             serialPort.Close();
         }
@@ -222,6 +226,21 @@ namespace FirmwareInterface
                         currentMessageBufferIndex++;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Mono never raises SerialPort.DataReceived: this thread hands whatever arrives to the
+        /// receive routine.
+        /// </summary>
+        private void ReceiveThread()
+        {
+            while (!doAbort)
+            {
+                if (serialPort.BytesToRead > 0)
+                    port_DataReceived(serialPort, null);
+                else
+                    Thread.Sleep(10);
             }
         }
 
