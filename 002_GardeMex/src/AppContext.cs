@@ -1053,7 +1053,7 @@ namespace GardeMex
 
                     Protocol prot = new Protocol();
                     prot.Name = protocolName;
-                    prot.Filename = Path.Combine(PathManager.ProtocolPath, protocolName + ".pcls");
+                    prot.Filename = Path.Combine(Path.GetTempPath(), protocolName + ".pcls");
                     prot.CreatedDateTime = DateTime.Now;
                     prot.ModifiedDateTime = DateTime.Now;
                     

@@ -218,6 +218,7 @@ namespace GardeMex
             // convert root level metadata
             pm.Name = ptcl.Name;
             pm.Description = ptcl.Description;
+            pm.TechSupportOnly = ptcl.TechSupportOnly;
 
             // save tags
             pm.HoldTemperature = p.HoldingTemperature.HasValue;
@@ -461,6 +462,7 @@ namespace GardeMex
         {
             Protocol dupProtocol = protocol.Clone();
             dupProtocol.Name = newName;
+            dupProtocol.Filename = Path.Combine(PathManager.ProtocolPath, newName + ".pcls");
             SaveProtocol(dupProtocol);
             protocols.Add(dupProtocol);
             return dupProtocol;

@@ -9,16 +9,6 @@ using StateMachine;
 namespace GardeMex
 {
     /// <summary>
-    /// Which way a step copies. ToLocalMachine reads ExternalProtocol from the USB drive, and
-    /// ToThumbDrive writes LocalProtocol to it.
-    /// </summary>
-    public enum SynchronizationDirection
-    {
-        ToLocalMachine,
-        ToThumbDrive
-    }
-
-    /// <summary>
     /// Class to synchronize a protocol
     /// </summary>
     public class ScriptSyncStep

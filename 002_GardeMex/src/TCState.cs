@@ -5,7 +5,7 @@ namespace GardeMex
     /// <summary>
     /// Serializable so the run state can be saved and read back when a run is resumed.
     /// </summary>
-    [Serializable]
+    [Serializable, System.Xml.Serialization.XmlInclude(typeof(SetTemperatureInstruction)), System.Xml.Serialization.XmlInclude(typeof(WaitInstruction))]
     public class TCState
     {
         public String CurrentProtocolFile;

@@ -1,0 +1,68 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using GardeMex;
+using Xunit;
+
+namespace Tests
+{
+    public class GroupModeTests
+    {
+        public static IEnumerable<object[]> Messages()
+        {
+            UDPExecuteMessage execute = new UDPExecuteMessage("TC-1", "*", "QueueEvent", "LOAD|x", "100%", null, "é");
+            UDPLockRequestMessage lockRequest = new UDPLockRequestMessage("TC-1", "TC-2", "Bench 1");
+            yield return new object[] { new UDPDiscoveryRequestMessage("TC-1") };
+            yield return new object[] { new UDPDiscoveryResponseMessage(new UDPDiscoveryRequestMessage("TC-1"), "TC-2", "TC-2", "Bench|2", GroupMode.Slave) };
+            yield return new object[] { new UDPPresenceMessage("TC-2", "Bench 2", true, SlaveStatus.LoadError, null, "Vacuum lost: 50% | retry") };
+            yield return new object[] { new UDPPresenceMessage("TC-2", "", false, SlaveStatus.RunningProtocol, "CHIP-7", null, new DateTime(2024, 5, 1, 10, 0, 0), new DateTime(2024, 5, 1, 11, 30, 0)) };
+            yield return new object[] { execute };
+            yield return new object[] { new UDPExecuteMessage("TC-1", null, "QuitSlaveMode") };
+            yield return new object[] { new UDPExecuteAckMessage(execute, "TC-2") };
+            yield return new object[] { lockRequest };
+            yield return new object[] { new UDPLockReleaseMessage("TC-1", "TC-2", "Bench 1") };
+            yield return new object[] { new UDPLockReleasedMessage("TC-2") };
+            yield return new object[] { new UDPLockAcquiredMessage(lockRequest, "TC-2") };
+        }
+
+        /// <summary>
+        /// What a unit receives: the ASCII text of Content, its type told by the prefix, read back by
+        /// that type's Parse with every field as sent.
+        /// </summary>
+        [Theory]
+        [MemberData(nameof(Messages))]
+        public void MessageRoundTripsThroughContentAndParse(object message)
+        {
+            string content = (string)message.GetType().GetProperty("Content").GetValue(message);
+            Assert.DoesNotContain(content, c => c > 127);
+            Type type = UDPMessagePrefixes.GetType(content);
+            Assert.Equal(message.GetType(), type);
+            object parsed = type.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { content });
+            foreach (PropertyInfo property in type.GetProperties())
+            {
+                Assert.Equal(property.GetValue(message) as IEnumerable ?? new[] { property.GetValue(message) },
+                    property.GetValue(parsed) as IEnumerable ?? new[] { property.GetValue(parsed) });
+            }
+        }
+
+        [Fact]
+        public void OtherTextIsNoMessage()
+        {
+            Assert.Null(UDPMessagePrefixes.GetType("hello"));
+            string ack = new UDPExecuteAckMessage(new UDPExecuteMessage("TC-1", "*", "Go"), "TC-2").Content;
+            Assert.Throws<FormatException>(() => UDPExecuteMessage.Parse(ack));
+        }
+
+        [Fact]
+        public void SlaveIsPresentWhileItsPresenceMessagesArrive()
+        {
+            SlaveTC slave = new SlaveTC();
+            Assert.False(slave.IsPresent);
+            slave.LastSeenAt = DateTime.Now;
+            Assert.True(slave.IsPresent);
+            slave.LastSeenAt = DateTime.Now.AddSeconds(-SlaveTC.PresenceTimeoutSecs - 1);
+            Assert.False(slave.IsPresent);
+        }
+    }
+}
