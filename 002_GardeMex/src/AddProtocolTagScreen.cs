@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using ZaltaDex;
 using System.Windows.Forms;
-using TCUI;
 using MobileUI;
 using StateMachine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Linq;
 using Microsoft.Win32;
-using TCUI;
 using ZaltaDex;
 using MobileUI;
 

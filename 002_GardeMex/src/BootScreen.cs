@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using ZaltaDex;
 using System.Windows.Forms;
-using TCUI;
 using MobileUI;
 using StateMachine;
-using OpenNETCF.Threading;
 
 namespace GardeMex
 {

@@ -2,10 +2,8 @@
 
 using System;
 using System.Drawing;
-using ApplicationConfiguration;
 using FirmwareInterface;
 using MobileUI;
-using Parameters;
 
 #endregion
 

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using MobileUI;
 using StateMachine;
-using NavigationHandler;   
-using TCUI; 
 
 namespace GardeMex
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
-using CustomMessageBox;
 using System.Text.RegularExpressions;
-using Matrix;
 
 namespace GardeMex
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using MobileUI;
-using MobileUI.ImageAnimation;
 using ZaltaDex;
 using FirmwareInterface;
 using System.Threading;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using MobileUI;
-using TCUI;
 using Logger;
 
 namespace GardeMex

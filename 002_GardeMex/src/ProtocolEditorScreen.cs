@@ -3,9 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using OpenNETCF.GDIPlus;
 
-using DrareVio.CF.GardeMexConfigurationFiles;
 
 namespace GardeMex
 {

@@ -3,11 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using MobileUI;
-using Matrix.License;
-using Protocol_Studio;
-using Matrix.CompactLogger;
-using OpenNETCF.Drawing;
-using OpenNETCF.Windows.Forms;
 
 namespace GardeMex
 {

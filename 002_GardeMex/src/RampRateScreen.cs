@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using ZaltaDex;
-using TCUI;
 
 namespace GardeMex
 {

@@ -5,14 +5,7 @@ using System.Threading;
 using System.Windows.Forms.Design;
 using System.Runtime.InteropServices;
 
-using GardeMex.TempControl;
-using GardeMex.BusinessObjects;
-using GardeMex.LoggingSupport;
-using GardeMex.GUI;
-using GardeMex.ScreenControls;
 using GardeMex;
-using StateMachineEngine;
-using ErrorTracking;
 
 namespace GardeMex
 {

@@ -1,9 +1,6 @@
 using System;
 using MobileUI;
-using OpenNETCF.Net.Sockets;
 using System.Windows.Forms;
-using OpenNETCF.Net;
-using ProtocolCF;
 
 namespace GardeMex
 {
