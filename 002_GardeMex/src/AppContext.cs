@@ -14,7 +14,6 @@ using TCUI;
 using System.Net.Sockets;
 using System.Net;
 using StateMachine;
-using MailBee.SmtpMail;
 
 namespace GardeMex
 {
@@ -343,6 +342,7 @@ namespace GardeMex
             userValidator = new UserNameValidator(this);
             protocolNameValidator = new ProtocolNameValidator(this);
             ipAddressValidator = new IPAddressValidator(this);
+            ipPortValidator = new IPPortValidator(this);
 
             this.rootForm = rootForm;
             this.rootPanel = rootPanel;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using OpenNETCF.Net;
-using MailBee.Mime;
-using MailBee.SmtpMail;
 using Microsoft.Win32;
 
 using MobileUI;

@@ -6,10 +6,7 @@ using StateMachine;
 using ZaltaDex;
 using ProtocolCF;
 using System.Threading;
-using MailBee.SmtpMail;
-using MailBee;
 using System.Security.Cryptography.X509Certificates;
-using MailBee.ImapMail;
 using Pelmemex.BioMark.DataModel.Protocol.Templates;
 
 namespace GardeMex

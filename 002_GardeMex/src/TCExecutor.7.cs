@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using MobileUI;
 using StateMachine;
-using MailBee;
-using MailBee.SmtpMail;
 using ZaltaDex;
 
 namespace GardeMex

@@ -1,0 +1,15 @@
+namespace Logger
+{
+    /// <summary>
+    /// How much a log line matters, from the most detailed to errors.
+    /// </summary>
+    public enum LogEventLevel
+    {
+        Verbose,
+        Debug,
+        Detail,
+        Information,
+        Informational = Information,
+        Error
+    }
+}

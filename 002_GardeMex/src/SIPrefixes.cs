@@ -1,0 +1,7 @@
+namespace GardeMex
+{
+    public enum SIPrefixes
+    {
+        NONE
+    }
+}

@@ -1,0 +1,7 @@
+namespace GardeMex
+{
+    public enum SIUnits
+    {
+        DEGREES_CELCIUS
+    }
+}
