@@ -1,4 +1,3 @@
-using GardeMex.GUI;
 using GardeMex.ScreenControls;
 
 namespace GardeMex

@@ -8,10 +8,8 @@ using System.Runtime.InteropServices;
 using GardeMex.TempControl;
 using GardeMex.BusinessObjects;
 using GardeMex.LoggingSupport;
-using GardeMex.GUI;
 using GardeMex.ScreenControls;
 using GardeMex;
-using StateMachineEngine;
 using ErrorTracking;
 
 namespace GardeMex

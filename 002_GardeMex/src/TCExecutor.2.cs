@@ -128,6 +128,11 @@ namespace GardeMex
             // action.
             progressTimer.DueTime = 10000;
 
+            setTemperatureTimerWatchdog = new TimerStateMachine();
+            setTemperatureTimerWatchdog.Name = "SET_TEMPERATURE_WATCHDOG_TIMER";
+            // 120000 ms is 2 minutes allowed to reach a set temperature.
+            setTemperatureTimerWatchdog.DueTime = 120000;
+
             on.Transitions.Add(new Transition(loaded, readInstructionState, TCEvents.LoadInstruction));
             readInstructionState.EntryActions.Add(new CommandAction(new DelegateCommand("Load Next Instruction", new DelegateCommandHandler(this.env.LoadNextInstruction))));
 
@@ -539,11 +544,6 @@ namespace GardeMex
                monitorOn.ExitActions.Add(
                    new TriggerEventAction(
                        monitorTimer, TimerTriggerEvents.Stop));
-
-               setTemperatureTimerWatchdog = new TimerStateMachine();
-               setTemperatureTimerWatchdog.Name = "SET_TEMPERATURE_WATCHDOG_TIMER";
-               // 120000 ms is 2 minutes allowed to reach a set temperature.
-               setTemperatureTimerWatchdog.DueTime = 120000;
 
                setTemperatureTimerWatchdog.TimeoutActions.Add(
                    new CommandAction(new DelegateCommand("Set thermocycler error",

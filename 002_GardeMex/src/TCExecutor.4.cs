@@ -597,7 +597,6 @@ namespace GardeMex
 			// Cancel from tools goes through the user exit junction, so tools returns to the
 			// screen that matches the current TC state.
 			guiOn.Transitions.Add(new Transition(toolScreen, exitUserScreenJunction, GUIEvents.Cancel));
-			guiOn.Transitions.Add(new Transition(toolScreen, editUserScreen, GUIEvents.EditPassword));
 			t = new Transition(editUserScreen, toolScreen, GUIEvents.Cancel);
 			// An unset EditUserOwner key reads as "not the owner's edit".
 			t.Condition = new DelegateCondition( delegate { object o = context["EditUserOwner"]; if(o == null) return false; return (bool)o;});
@@ -1160,7 +1159,6 @@ namespace GardeMex
 				                   }
 				                   context.RootForm.ShowConfirmScreen(title, msg, "CANCEL", accept, GUIEvents.Cancel,GUIEvents.Acknowledge); 
 			})));
-			guiOn.Transitions.Add(new Transition(manageProtocolsScreen, protocolIOErrorScreen, GUIEvents.ProtocolIOError));
 			
 			//Synchronization transitions
 			guiOn.Transitions.Add(new Transition(addProtocolScreen, protocolSynchronizingScreen, GUIEvents.SynchronizeProtocol));

@@ -305,9 +305,6 @@ namespace GardeMex
 
             progressMonitorOn = new StateMachine.StateMachine();
             progressMonitorOn.Name = "PROGRESS_MONITOR_ON";
-            // progressMonitorOn is the only machine nested into a parent in this method. The other
-            // machines and states are only constructed here.
-            progressMonitor.States.Add(progressMonitorOn);
 
             boot = new State("BOOT");
             forceShutdown = new State("FORCE_SHUTDOWN");

@@ -1,0 +1,11 @@
+using System;
+
+namespace StateMachine
+{
+    /// <summary>
+    /// Tells that an ObservableCollection changed.
+    /// </summary>
+    public class CollectionChangedEventArgs<T> : EventArgs
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace StateMachine
+{
+    /// <summary>
+    /// The work of a DelegateCommand.
+    /// </summary>
+    public delegate void DelegateCommandHandler();
+}

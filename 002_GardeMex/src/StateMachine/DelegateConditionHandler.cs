@@ -1,0 +1,7 @@
+namespace StateMachine
+{
+    /// <summary>
+    /// The guard of a DelegateCondition.
+    /// </summary>
+    public delegate bool DelegateConditionHandler();
+}
