@@ -10,7 +10,6 @@ using System.IO;
 using AutomationInterface;
 using Automation;
 using System.Threading;
-using TCUI;
 using System.Net.Sockets;
 using System.Net;
 using StateMachine;

@@ -4,7 +4,6 @@ using MobileUI;
 using System.IO;
 using StateMachine;
 using ZaltaDex;
-using ProtocolCF;
 using System.Threading;
 using System.Security.Cryptography.X509Certificates;
 using Pelmemex.BioMark.DataModel.Protocol.Templates;

@@ -1,5 +1,4 @@
 using StateMachine;
-using Instrument;
 
 namespace GardeMex
 {

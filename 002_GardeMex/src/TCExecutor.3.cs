@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using StateMachine;
-using TCGUI;
 
 namespace GardeMex
 {

@@ -2,9 +2,7 @@ using System;
 using StateMachine;
 using System.Windows.Forms;
 using System.Threading;
-using GeneralMatrix;
 using ZaltaDex;
-using GuiModels;
 using System.Net.NetworkInformation;
 
 namespace GardeMex

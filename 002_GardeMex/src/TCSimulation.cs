@@ -1,14 +1,10 @@
 using System;
-using TCInterfaces;
-using OpenNETCF.Net;
 using System.Threading;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using Drivers.CG35K;
 using ZaltaDex;
 using Microsoft.Win32;
-using ThermoCycler;
 
 namespace GardeMex
 {
