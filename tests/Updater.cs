@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -13,6 +14,8 @@ namespace Tests
         public readonly string Folder;
         public readonly string RegistryFolder;
         public string Output;
+        /// <summary>Further environment for the runs (e.g. LD_PRELOAD).</summary>
+        public readonly Dictionary<string, string> EnvironmentVariables = new Dictionary<string, string>();
 
         public Updater()
         {
@@ -42,7 +45,11 @@ namespace Tests
             info.RedirectStandardOutput = true;
             info.EnvironmentVariables["MONO_REGISTRY_PATH"] = RegistryFolder;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            foreach (KeyValuePair<string, string> pair in EnvironmentVariables)
+                info.EnvironmentVariables[pair.Key] = pair.Value;
             using (Process process = Process.Start(info))
+            // A run that hangs is ended after two minutes.
+            using (new System.Threading.Timer(delegate { try { process.Kill(); } catch (Exception) { } }, null, 120000, -1))
             {
                 Output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();

@@ -188,9 +188,8 @@ namespace FirmwareInterface
             // Caps the copy at the window end, e.g. start 0, address 500, 20 words gives 12.
             uint transferedLength = (uint)Math.Min(dataLength, startAddress + MaxBlockSize - address);
             Array.Copy(data, (int)startData, Data, (int)(address - startAddress), (int)transferedLength);
-			// Set from the last write, so an earlier write at a higher offset in the same block
-			// shrinks the length.
-			blockLength = address - startAddress + transferedLength;
+			// The furthest word written so far sets the length, whatever the order of the writes.
+			blockLength = Math.Max(blockLength, address - startAddress + transferedLength);
             return transferedLength;
         }
     }

@@ -84,8 +84,10 @@ namespace FirmwareInterface
         {
             serialPort.DiscardInBuffer();
             serialPort.DiscardOutBuffer();
-            // Also drains any bytes still in the input stream after the buffers are discarded.
-            serialPort.ReadExisting();
+            // Also drains any bytes still in the input stream after the buffers are discarded;
+            // only those already there, so it never waits for one (ReadExisting does under Mono).
+            while (serialPort.BytesToRead > 0)
+                serialPort.ReadByte();
         }
 
         public override void Boot(int mode)
