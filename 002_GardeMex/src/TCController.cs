@@ -542,11 +542,11 @@ namespace GardeMex
                                 found = true;
                                 break;
                             }
-                            if (!found)
-                            {
-                                // no default factors
-                                this.board.SetHeaterFactors(heaterInfo.Index, 0, 0, 0);
-                            }
+                        }
+                        if (!found)
+                        {
+                            // no default factors
+                            this.board.SetHeaterFactors(heaterInfo.Index, 0, 0, 0);
                         }
                     }
 
