@@ -15,11 +15,16 @@ namespace Tests
     public class AutomationTests
     {
         /// <summary>
-        /// The instrument's side of the commands: records what reaches it.
+        /// The instrument's side of the commands: records what reaches it. It publishes the server
+        /// in its own application domain, since a domain has one automation channel and the
+        /// AppContext of other tests may hold the test domain's.
         /// </summary>
-        class Target : IAutomationServer
+        public class Target : MarshalByRefObject, IAutomationServer
         {
             public List<string> Commands = new List<string>();
+
+            public void Setup(int port) { AutomationServer.Setup("ifcserver.rem", port, this); }
+            public void Dispatch(string client, string name, object parameter) { AutomationServer.Instance.DispatchEvent(client, name, parameter); }
 
             public void AttachClient(string name, string guid, IAutomationClient client) { }
             public void AttachClient(string address, string guid) { }
@@ -75,8 +80,9 @@ namespace Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Target target = new Target();
-            AutomationServer.Setup("ifcserver.rem", port, target);
+            AppDomain serverDomain = AppDomain.CreateDomain("automation-server", null, AppDomain.CurrentDomain.SetupInformation);
+            Target target = (Target)serverDomain.CreateInstanceAndUnwrap(typeof(Target).Assembly.FullName, typeof(Target).FullName);
+            target.Setup(port);
 
             AppDomain domain = AppDomain.CreateDomain("automation-client", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -92,8 +98,8 @@ namespace Tests
                 Assert.Equal(new[] { "first:LOAD" }, target.Commands);
                 Assert.Equal(new[] { "PCR" }, (string[])clients.Get("PROTOCOL_LIST"));
 
-                AutomationServer.Instance.DispatchEvent(null, "LOAD_DONE", 7);
-                AutomationServer.Instance.DispatchEvent("other-client", "UNLOAD_DONE", null);
+                target.Dispatch(null, "LOAD_DONE", 7);
+                target.Dispatch("other-client", "UNLOAD_DONE", null);
                 Assert.Equal(new[] { "LOAD_DONE=7" }, clients.Received);
 
                 clients.Detach("first");
@@ -102,6 +108,7 @@ namespace Tests
             finally
             {
                 AppDomain.Unload(domain);
+                AppDomain.Unload(serverDomain);
             }
         }
     }

@@ -35,6 +35,7 @@ namespace Tests
         }
     }
 
+    [Collection("AppContext")]
     public class ValidatorTests : IClassFixture<ValidatorContext>
     {
         private readonly ValidatorContext fixture;
