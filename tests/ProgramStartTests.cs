@@ -16,8 +16,8 @@ namespace Tests
     }
 
     /// <summary>
-    /// Starts GardeMex.exe as the README does, in a temporary folder with the board and barcode
-    /// reader stand-ins, and keeps what its event log gains until the boot ends (60 s at most);
+    /// Starts GardeMex.exe as the README does, in a temporary folder (with its own registry) with the
+    /// board and barcode reader stand-ins, and keeps what its event log gains until the boot ends (60 s at most);
     /// then stops the program and the stand-ins.
     /// </summary>
     public class ProgramStart
@@ -27,11 +27,13 @@ namespace Tests
         public ProgramStart()
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
-            string folder = Path.Combine(Path.GetTempPath(), "gardemex-" + Guid.NewGuid().ToString("N"));
+            Updater registry = new Updater();
+            string folder = registry.Folder;
+            // Group messages stay on this machine.
+            registry.Run("setkey", @"HKEY_LOCAL_MACHINE\SOFTWARE\Pelmemex\TCApplication", "GroupBroadcastAddress", "127.0.0.1", "string");
             // With MONO_IOMAP=all the program's \Hard Disk\TC\Log is this folder.
             string log = "/Hard Disk/TC/Log/Events.txt";
             long start = File.Exists(log) ? new FileInfo(log).Length : 0;
-            Directory.CreateDirectory(folder);
             DirectoryInfo root = new DirectoryInfo(bin);
             while (!File.Exists(Path.Combine(root.FullName, "stubs", "devices.sh")))
                 root = root.Parent;
@@ -46,6 +48,7 @@ namespace Tests
                 info.WorkingDirectory = folder;
                 info.EnvironmentVariables["LD_PRELOAD"] = Path.Combine(bin, "libptyshim.so");
                 info.EnvironmentVariables["MONO_IOMAP"] = "all";
+                info.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry.RegistryFolder;
                 program = Process.Start(info);
                 for (DateTime end = DateTime.Now.AddSeconds(60); DateTime.Now < end && !Log.Contains("boot done") && !Log.Contains("Boot error"); )
                 {
@@ -66,7 +69,7 @@ namespace Tests
                 using (Process stop = Process.Start("kill", "-TERM " + devices.Id))
                     stop.WaitForExit();
                 devices.WaitForExit();
-                Directory.Delete(folder, true);
+                registry.Dispose();
             }
         }
     }

@@ -397,6 +397,15 @@ namespace GardeMex
 
         #region Send Methods
 
+        /// <summary>
+        /// Where group messages go: the network's broadcast address, unless the registry value
+        /// GroupBroadcastAddress names another (127.0.0.1 keeps them on this machine).
+        /// </summary>
+        private static IPAddress GroupBroadcastAddress
+        {
+            get { return IPAddress.Parse((string)Microsoft.Win32.Registry.GetValue(PathManager.RegistryRoot, "GroupBroadcastAddress", null) ?? "255.255.255.255"); }
+        }
+
         public void SendUDPRequestMessage(UDPRequestMessage msg)
         {
             Byte[] sendBytes = Encoding.ASCII.GetBytes(msg.Content);
@@ -405,7 +414,7 @@ namespace GardeMex
 
             lock (syncUDPObj)
             {
-                ep = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 9050);
+                ep = new IPEndPoint(GroupBroadcastAddress, 9050);
                 udp.Send(sendBytes, sendBytes.Length, ep);
             }
         }
@@ -418,7 +427,7 @@ namespace GardeMex
 
             lock (syncUDPObj)
             {
-                ep = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 9050);
+                ep = new IPEndPoint(GroupBroadcastAddress, 9050);
                 udp.Send(sendBytes, sendBytes.Length, ep);
             }
         }
