@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using MobileUI;
@@ -29,18 +30,27 @@ namespace GardeMex
             if (!isSwitching)
                 return;
 
-            usersPanel.Controls.Clear();
+            ShowUserButtons(usersPanel, context.UserManager.Users, userButton_Click);
+        }
+
+        /// <summary>
+        /// Fills the panel with one button per user (three columns by four rows), each tagged with
+        /// its user; the user manager's screen lists its users the same way.
+        /// </summary>
+        internal static void ShowUserButtons(Panel panel, List<User> users, EventHandler click)
+        {
+            panel.Controls.Clear();
             int i = 0;
-            foreach (User user in context.UserManager.Users)
+            foreach (User user in users)
             {
                 FluidButton button = new FluidButton();
                 button.Font = new Font("Arial", 14F, FontStyle.Bold);
-                button.Size = new Size(usersPanel.Width / 3 - 4, usersPanel.Height / 4 - 4);
-                button.Location = new Point((i % 3) * usersPanel.Width / 3, (i / 3) * usersPanel.Height / 4);
+                button.Size = new Size(panel.Width / 3 - 4, panel.Height / 4 - 4);
+                button.Location = new Point((i % 3) * panel.Width / 3, (i / 3) * panel.Height / 4);
                 button.Text = user.Name;
                 button.Tag = user;
-                button.Click += new EventHandler(userButton_Click);
-                usersPanel.Controls.Add(button);
+                button.Click += click;
+                panel.Controls.Add(button);
                 i++;
             }
         }

@@ -30,20 +30,7 @@ namespace GardeMex
             if (!isSwitching)
                 return;
 
-            usersPanel.Controls.Clear();
-            int i = 0;
-            foreach (User user in context.UserManager.Users)
-            {
-                FluidButton button = new FluidButton();
-                button.Font = new Font("Arial", 14F, FontStyle.Bold);
-                button.Size = new Size(usersPanel.Width / 3 - 4, usersPanel.Height / 4 - 4);
-                button.Location = new Point((i % 3) * usersPanel.Width / 3, (i / 3) * usersPanel.Height / 4);
-                button.Text = user.Name;
-                button.Tag = user;
-                button.Click += new EventHandler(userButton_Click);
-                usersPanel.Controls.Add(button);
-                i++;
-            }
+            UserLoginScreen.ShowUserButtons(usersPanel, context.UserManager.Users, userButton_Click);
         }
 
         private void userButton_Click(object sender, EventArgs e)
