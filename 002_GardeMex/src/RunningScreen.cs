@@ -252,6 +252,7 @@ namespace GardeMex
 			this.pictureBox1.Location = new System.Drawing.Point(480, 331);
 			this.pictureBox1.Name = "pictureBox1";
 			this.pictureBox1.Size = new System.Drawing.Size(74, 74);
+			this.pictureBox1.Click += new System.EventHandler(this.fluidButtonPause_Click);
 			// 
 			// abortImage
 			// 

@@ -130,7 +130,8 @@ namespace GardeMex
 
             setTemperatureTimerWatchdog = new TimerStateMachine();
             setTemperatureTimerWatchdog.Name = "SET_TEMPERATURE_WATCHDOG_TIMER";
-            // 120000 ms is 2 minutes allowed to reach a set temperature.
+            // 120000 ms is 2 minutes allowed to reach a set temperature, until the software
+            // configuration's WaitTemperatureTimeOutSecs is loaded at boot.
             setTemperatureTimerWatchdog.DueTime = 120000;
 
             on.Transitions.Add(new Transition(loaded, readInstructionState, TCEvents.LoadInstruction));
@@ -408,14 +409,14 @@ namespace GardeMex
                     new DelegateCommand("Run exit", 
                         delegate() {
                             // With a holding temperature the instrument stays loaded so the
-                            // temperature can be held.
+                            // temperature can be held, and the record is kept for the hold.
                             if (!this.context.CurrentProtocol.HoldingTemperature.HasValue)
                             {
                                 this.env.Unload();
+                                this.env.ClearRecord();
                             }
 
                             this.env.Free();
-                            this.env.ClearRecord();
 
                             // The resume data is cleared on exit, so the next run starts fresh
                             // instead of resuming again.
@@ -479,12 +480,17 @@ namespace GardeMex
                         env.SaveTCState();
                         context.LastSaveTcStateTime = now;
                     }
-
-                    if (!IsVacuumDisabled)
+                    else
                     {
-                        // A reading above VacuumThreshold counts as vacuum loss. The error is
-                        // added once, on the second such tick. VacuumErrorCount is never reset
-                        // here, so later ticks add nothing.
+                        QueueEvent(TCEvents.TCStateSaved);
+                    }
+
+                    if (!IsVacuumDisabled && !context.IsPauseRequested && !context.IsAbortRequested)
+                    {
+                        // A reading above VacuumThreshold counts as vacuum loss; a paused or
+                        // aborting run has released the chip. The error is added once, on the
+                        // second such tick. VacuumErrorCount is never reset here, so later ticks
+                        // add nothing.
                         if (context.CurrentVacuum > context.VacuumThreshold)
                         {
                             context.VacuumErrorCount += 1;

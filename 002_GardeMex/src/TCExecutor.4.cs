@@ -494,10 +494,10 @@ namespace GardeMex
 
 			guiOn.Transitions.Add(new Transition(pausedScreen, abortProtocolConfirmPausedScreen, GUIEvents.AbortProtocol));
 			abortProtocolConfirmPausedScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Confirm abort paused", delegate {guiEnv.ShowConfirmScreen("Are you sure you want to abort this protocol?", "Press Cancel to return to previous screen\nPress Abort to confirm", null, "ABORT", GUIEvents.Cancel, GUIEvents.Acknowledge); })));
-			// Confirming an abort while paused uses the same request as from running: abort flag
-			// set, then PauseTC queued.
+			// Confirming an abort while paused sets the abort flag. The TC is already paused and
+			// idle, so TCPaused is queued directly to end the run.
 			t = new Transition(abortProtocolConfirmPausedScreen, pausingAndAbortingProtocolScreen, ack);
-			t.TransitionActions.Add(new CommandAction(new DelegateCommand( "Aborting Protocol", delegate { context.IsAbortRequested = true; QueueEvent(TCEvents.PauseTC); })));
+			t.TransitionActions.Add(new CommandAction(new DelegateCommand( "Aborting Protocol", delegate { context.IsAbortRequested = true; QueueEvent(TCEvents.TCPaused); })));
 			guiOn.Transitions.Add(t);
 			
 			//User login
