@@ -323,11 +323,10 @@ namespace GardeMex
 
         public static decimal FormatTokPa(decimal psi)
         {
-            // The result is clamped to [-101.5, 0] and rounded to 0.1 with banker's rounding. For
-            // example, 20 psi gives -6.8947572932 * 5.3 = -36.54, which rounds to -36.5. Any
-            // reading at or below 14.7 psi gives 0, and readings above about 29.42 psi stop at
-            // -101.5.
-            decimal kpascals = Math.Max(-101.5m, Math.Min(0.0m, -6.8947572932m * (psi - 14.7m)));
+            // Gauge pressure relative to 14.7 psi, clamped to [-101.5, 0] and rounded to 0.1 with
+            // banker's rounding. For example, 4.7 psi gives 6.8947572932 * -10 = -68.95, which
+            // rounds to -68.9. Any reading at or above 14.7 psi gives 0, and 0 psi gives -101.4.
+            decimal kpascals = Math.Max(-101.5m, Math.Min(0.0m, 6.8947572932m * (psi - 14.7m)));
             return Math.Round(kpascals, 1);
         }
 

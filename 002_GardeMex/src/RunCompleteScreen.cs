@@ -63,19 +63,19 @@ namespace GardeMex
 					// Return so the hold label is not rewritten after the unload has been queued.
 					return;
 				}
-				// Minutes and Hours are the parts of the span, not totals. For example, 90 minutes
-				// shows as 1 hour and 30 minute.
+				// Hours are the total hours and Minutes the rest of the span. For example, 90
+				// minutes shows as 1 hour and 30 minute, and 25 hours as 25 hour.
 				if (holdTime.TotalMinutes < 60)
 					holdingTempLabel.Text = string.Format("Holding chip at {0:0.#}°C - Protocol ended {1} minutes ago", context.CurrentProtocol.HoldingTemperature.Value, holdTime.Minutes);
 				else
-					holdingTempLabel.Text = string.Format("Holding chip at {0:0.#}°C - Protocol ended {1} hour and {2} minute ago", context.CurrentProtocol.HoldingTemperature.Value, holdTime.Hours, holdTime.Minutes);
+					holdingTempLabel.Text = string.Format("Holding chip at {0:0.#}°C - Protocol ended {1} hour and {2} minute ago", context.CurrentProtocol.HoldingTemperature.Value, (int)holdTime.TotalHours, holdTime.Minutes);
 			}
 			else
 			{
 				if (holdTime.TotalMinutes < 60)
 					holdingTempLabel.Text = string.Format("Protocol ended {0} minute ago", holdTime.Minutes);
 				else
-					holdingTempLabel.Text = string.Format("Protocol ended {0} hour and {1} minute ago", holdTime.Hours, holdTime.Minutes);
+					holdingTempLabel.Text = string.Format("Protocol ended {0} hour and {1} minute ago", (int)holdTime.TotalHours, holdTime.Minutes);
 			}
 		}
 

@@ -777,6 +777,7 @@ namespace GardeMex
                 waitTemperatureTimeOutMs = (int)(context.SoftwareConfiguration.GetDecimalValue("WaitTemperatureTimeOutSecs") * 1000);
                 SaveSoftwareConfiguration();
             }
+            context.Executor.SetTemperatuerTimerWatchDog.DueTime = waitTemperatureTimeOutMs;
         }
 
         public virtual void LoadRampRatesConfiguration()
@@ -1081,6 +1082,7 @@ namespace GardeMex
                 // than thrown.
                 context.LastErrorTitle = "This protocol file appears to be invalid or corrupted";
                 string msg = "Unable to compile protocol" + ex.Message;
+                context.LastError = msg;
                 Logger.Log.Append(Logger.LogEventLevel.Error, msg);
                 AppendEvent(ProtocolEvents.ProtocolParseError);
                 return;

@@ -416,6 +416,7 @@ namespace GardeMex
                 {
                     TimeSpan duration = DateTime.Now - this.lastLoadStartTime.Value;
                     this.context.IncrementTotalRunTime((int)duration.TotalMinutes);
+                    this.lastLoadStartTime = null;
                 }
                 this.AppendEvent(TCEvents.UnloadDone);
             }
@@ -488,6 +489,9 @@ namespace GardeMex
                     if (!this.context.SkipBarcodeScan && !this.config.SupportsChip(this.context.CurrentBarcode) && this.context.SoftwareConfiguration.UseBarcode)
                     {
                         this.context.LastError = "This Chip is not supported by this instrument";
+                        // The rejected code is dropped, so the next load reads the chip afresh.
+                        this.context.CurrentBarcode = null;
+                        this.context.ManualBarcode = null;
                         this.AppendEvent(TCEvents.LoadError);
                         Logger.Log.Append("Load error - unsupported chip");
                         return;
