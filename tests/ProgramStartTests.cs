@@ -11,7 +11,7 @@ namespace Tests
     /// the started program first, then the one AppContext of the validator tests.
     /// </summary>
     [CollectionDefinition("AppContext")]
-    public class AppContextCollection : ICollectionFixture<ProgramStart>
+    public class AppContextCollection : ICollectionFixture<ProgramStart>, ICollectionFixture<ProgramRuns>
     {
     }
 
