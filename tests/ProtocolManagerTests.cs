@@ -78,6 +78,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ProtocolsSavedFromTheEditorTakeTheirPlaceInTheList()
+        {
+            manager.SaveProtocol(Make("Alpha", null));
+            manager.Load();
+            // The editor saves its copy of a protocol, here renamed, and a new protocol never listed.
+            Protocol edited = manager.FindProtocolByName("Alpha").Clone();
+            manager.SaveProtocol(edited, "Alpha", "Beta");
+            manager.SaveProtocol(Make("np1", null), "np1", "np1");
+            Assert.Equal(new[] { "Beta", "np1" }, manager.Protocols.Select(p => p.Name));
+
+            manager.DeleteProtocol(edited);
+            manager.Load();
+            Assert.Equal(new[] { "np1" }, manager.Protocols.Select(p => p.Name));
+        }
+
+        [Fact]
         public void SliceRampRatesAverageToTheNearestPreset()
         {
             ProtocolModelTemplate pm = new ProtocolModelTemplate();

@@ -509,6 +509,12 @@ namespace GardeMex
                     File.Delete(oldFile);
                 }
             }
+
+            // the saved protocol takes the place of the list's entries of either name
+            protocols.RemoveAll(delegate(Protocol s) { return string.Compare(s.Name, oldName, true) == 0 || string.Compare(s.Name, newName, true) == 0; });
+            protocols.Add(protocol);
+            this.SortProtocolsByName();
+            this.wasUpdated = 3;
         }
 
         /// <summary>
