@@ -1103,7 +1103,7 @@ namespace GardeMex
             }
             else if (command == "CONFIRM_RUN_PROTOCOL")
             {
-                Executor.QueueEvent(GUIEvents.LoadProtocol);
+                Executor.QueueEvent(GUIEvents.ParseProtocol);
                 return ExecuteResult.Ok;
             }
             else if (command == "LOAD")
