@@ -40,5 +40,14 @@ namespace Tests
             Assert.Equal(ExecuteResult.Ok, context.Execute("127.0.0.1", "client", "CONFIRM_RUN_PROTOCOL", null));
             Assert.True(SpinWait.SpinUntil(() => executor.CurrentSlaveStatus == SlaveStatus.ParsingProtocol, 5000));
         }
+
+        [Fact]
+        public void SavedSettingsApplyToTheRunningProgram()
+        {
+            typeof(GardeMex.AppContext).GetField("soundManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, new SoundManager());
+            context.SoftwareConfiguration = new SoftwareConfiguration { DisableSounds = true };
+            context.QUAROTO.ApplySettings();
+            Assert.True(context.SoundManager.DisableSounds);
+        }
     }
 }

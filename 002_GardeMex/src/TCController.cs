@@ -1243,6 +1243,7 @@ namespace GardeMex
 
         public override void ApplySettings()
         {
+            context.SoundManager.DisableSounds = this.context.SoftwareConfiguration.DisableSounds;
         }
 
         protected override void SetTemperatureInternal(decimal temperature)
