@@ -72,7 +72,7 @@ namespace Tests
         [InlineData("new", "abcd", true)]
         [InlineData("alice", "secret", true)]
         [InlineData("alice", "Secret", false)]
-        [InlineData("alice", "secret ", false)]
+        [InlineData("alice", "secret ", true)]
         [InlineData("bob", "anything", true)]
         public void Passwords(string loginUser, string text, bool ok)
         {

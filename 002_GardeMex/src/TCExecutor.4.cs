@@ -843,7 +843,7 @@ namespace GardeMex
 			guiOn.Transitions.Add(new Transition(editUserScreen, editUserPassword, GUIEvents.EditPassword));
 			guiOn.Transitions.Add(new Transition(editUserPassword, editUserScreen, GUIEvents.Cancel));
 			t = new Transition(editUserPassword, editUserScreen, GUIEvents.Acknowledge);
-			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Update pasword", delegate {context["EditUserPassword"] = (string)context["EditText"];})));
+			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Update pasword", delegate {context["EditUserPassword"] = (string)context["Password"];})));
 			guiOn.Transitions.Add(t);
 			guiOn.Transitions.Add(new Transition(editUserScreen, editUserName, GUIEvents.EditUserName));
 			guiOn.Transitions.Add(new Transition(editUserName, editUserScreen, GUIEvents.Cancel));

@@ -108,9 +108,9 @@ namespace GardeMex{
         public bool Validate(string text, out string errorString, out string warningString) {
             errorString = null;
             warningString = null;
-            // The context keeps the trimmed text, but Authenticate receives the text untrimmed.
+            // The trimmed text is checked and kept for the login, as passwords are stored trimmed.
             context["LoginPassword"] = text.Trim();
-            if (context.UserManager.Authenticate((User)context["LoginUser"], text))
+            if (context.UserManager.Authenticate((User)context["LoginUser"], (string)context["LoginPassword"]))
                  return true;
             errorString = "Password is invalid";
             return false;
