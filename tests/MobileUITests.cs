@@ -73,6 +73,21 @@ namespace Tests
         }
 
         [Fact]
+        public void QuickSecondTapArrivingAsADoubleClickCounts()
+        {
+            FluidKeyboard keyboard = new FluidKeyboard();
+            keyboard.InputText(KeyboardMode.AlphaNumeric, "Type new user name", null, null, "NEXT");
+            TapKey(keyboard, "o");
+            // Mono raises no click for a second tap within the double-click time, only this.
+            foreach (Control c in keyboard.Controls)
+            {
+                if (c.Text == "o")
+                    typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+            }
+            Assert.Equal("oo", keyboard.EditText);
+        }
+
+        [Fact]
         public void RadioGroupChecksOneButtonAndCodeRaisesNoClick()
         {
             FluidRadioGroup group = new FluidRadioGroup();

@@ -41,6 +41,15 @@ namespace MobileUI
             base.OnMouseUp(e);
         }
 
+        /// <summary>
+        /// Mono delivers a second quick tap as a double click only; it is a tap all the same.
+        /// </summary>
+        protected override void OnDoubleClick(EventArgs e)
+        {
+            OnClick(e);
+            base.OnDoubleClick(e);
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             Invalidate();
