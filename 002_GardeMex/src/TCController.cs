@@ -1247,6 +1247,7 @@ namespace GardeMex
 
         public override void ApplySettings()
         {
+            context.SoundManager.DisableSounds = this.context.SoftwareConfiguration.DisableSounds;
         }
 
         protected override void SetTemperatureInternal(decimal temperature)
