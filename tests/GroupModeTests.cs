@@ -1,9 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using GardeMex;
+using Microsoft.Win32;
 using Xunit;
+using AppContext = GardeMex.AppContext;
 
 namespace Tests
 {
@@ -63,6 +68,67 @@ namespace Tests
             Assert.True(slave.IsPresent);
             slave.LastSeenAt = DateTime.Now.AddSeconds(-SlaveTC.PresenceTimeoutSecs - 1);
             Assert.False(slave.IsPresent);
+        }
+    }
+
+    /// <summary>
+    /// The test process's AppContext as the unit TC-M, its group messages sent to the loopback's
+    /// broadcast address 127.255.255.255, with a TCExecutor built on it whose machines do not run.
+    /// </summary>
+    public class GroupContext : IDisposable
+    {
+        public readonly AppContext Context;
+
+        public GroupContext()
+        {
+            // A registry of its own unless the run gives one; Mono reads this at the first registry use.
+            if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N")));
+            Registry.SetValue(PathManager.RegistryRoot, "GroupBroadcastAddress", "127.255.255.255");
+            Context = ValidatorContext.Shared;
+            Context.SoftwareConfiguration = new SoftwareConfiguration();
+            Context.SoftwareConfiguration.SerialNumber = "TC-M";
+            Context.NetworkConfiguration = new NetworkConfiguration();
+            new TCExecutor(Context);
+        }
+
+        public void Dispose()
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Pelmemex\TCApplication", true))
+                key.DeleteValue("GroupBroadcastAddress", false);
+        }
+    }
+
+    [Collection("AppContext")]
+    public class GroupModeContextTests : IClassFixture<GroupContext>, IDisposable
+    {
+        private readonly AppContext context;
+
+        public GroupModeContextTests(GroupContext fixture)
+        {
+            context = fixture.Context;
+        }
+
+        public void Dispose()
+        {
+            context.GroupMembership = null;
+        }
+
+        /// <summary>
+        /// J17, J15: a worker's presence sent to a subnet broadcast address reaches the master.
+        /// </summary>
+        [Fact]
+        public void MasterHearsAWorkerThroughABroadcastAddress()
+        {
+            SlaveTC worker = new SlaveTC { SerialNumber = "TC-W" };
+            MasterTC master = new MasterTC();
+            master.Slaves.Add(worker);
+            context.GroupMembership = master;
+            context.SendUDPRequestMessage(new UDPPresenceMessage("TC-W", "Bench 2", true, SlaveStatus.Unloaded, null, null));
+            for (int i = 0; i < 50 && !worker.IsPresent; i++)
+                Thread.Sleep(100);
+            Assert.True(worker.IsPresent);
+            Assert.Equal("Bench 2", worker.Name);
         }
     }
 }

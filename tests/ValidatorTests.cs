@@ -11,7 +11,18 @@ namespace Tests
     /// </summary>
     public class ValidatorContext : IDisposable
     {
-        public readonly AppContext Context = new AppContext(null, null);
+        private static AppContext shared;
+
+        /// <summary>
+        /// The test process's one AppContext (it keeps UDP 9050 and TCP 7998), made by the first test
+        /// of the AppContext collection that asks, once the started program has ended.
+        /// </summary>
+        public static AppContext Shared
+        {
+            get { return shared ?? (shared = new AppContext(null, null)); }
+        }
+
+        public readonly AppContext Context = Shared;
 
         public ValidatorContext()
         {

@@ -360,6 +360,7 @@ namespace GardeMex
             groupMembership = null;
 
             udp = new UdpClient(9050);            
+            udp.EnableBroadcast = true;
             udpThread = new Thread(new ThreadStart(UDPReceiveThread));
             udpThread.Start();
 
