@@ -114,6 +114,11 @@ namespace Tests
             context.GroupMembership = null;
         }
 
+        private static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
         /// <summary>
         /// J17, J15: a worker's presence sent to a subnet broadcast address reaches the master.
         /// </summary>
@@ -129,6 +134,18 @@ namespace Tests
                 Thread.Sleep(100);
             Assert.True(worker.IsPresent);
             Assert.Equal("Bench 2", worker.Name);
+        }
+
+        /// <summary>
+        /// J15: EDIT WORKERS, ADD clears the discovered units before the add screen was ever shown.
+        /// </summary>
+        [Fact]
+        public void AddBeforeTheAddScreenWasShown()
+        {
+            new AddMoreSlavesScreen().Initialize(context);
+            EditSlavesListScreen list = new EditSlavesListScreen();
+            list.Initialize(context);
+            Click(list.Controls.Find("addButton", true)[0]);
         }
     }
 }

@@ -55,6 +55,9 @@ namespace GardeMex
         /// </summary>
         public void UpdateList()
         {
+            // Before its first showing the screen has no handle to Invoke on; ShowScreen builds the grid then.
+            if (!this.IsHandleCreated)
+                return;
             this.Invoke(new MethodInvoker(() =>
             {
                 // Skipped updates are not lost, because ShowScreen rebuilds the whole grid on the
