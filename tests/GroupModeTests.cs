@@ -147,5 +147,38 @@ namespace Tests
             list.Initialize(context);
             Click(list.Controls.Find("addButton", true)[0]);
         }
+
+        /// <summary>
+        /// J15: SAVE on a worker keeps its master in GroupConfig.xml, read back as at the next boot.
+        /// </summary>
+        [Fact]
+        public void WorkerKeepsItsMasterOnSave()
+        {
+            string file = PathManager.GroupMembershipConfigurationFile;
+            byte[] old = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            SlaveTC worker = new SlaveTC { SerialNumber = "TC-M", Master = new GroupMaster { SerialNumber = "TC-A" } };
+            context.GroupMembership = worker;
+            try
+            {
+                ToolsScreen tools = new ToolsScreen();
+                tools.Initialize(context);
+                foreach (Control button in tools.Controls)
+                    if ((string)button.Tag == GUIEvents.EditGroupMode)
+                        Click(button);
+                GroupModeConfigurationScreen screen = new GroupModeConfigurationScreen();
+                screen.Initialize(context);
+                screen.UpdateScreen(true);
+                Click(screen.Controls.Find("saveButton", true)[0]);
+                context.QUAROTO.LoadGroupMembershipConfiguration();
+                Assert.Equal("TC-A", ((SlaveTC)context.GroupMembership).Master?.SerialNumber);
+            }
+            finally
+            {
+                if (old != null)
+                    File.WriteAllBytes(file, old);
+                else
+                    File.Delete(file);
+            }
+        }
     }
 }

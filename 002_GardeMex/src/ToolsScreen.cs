@@ -69,6 +69,7 @@ namespace GardeMex
                 context["GroupMode"] = context.groupMode;
                 context["MasterMember"] = context.GroupMembership as GroupMaster;
                 context["SlaveMember"] = context.GroupMembership as SlaveTC;
+                context["SlaveMemberMaster"] = context.GroupMembership is SlaveTC ? ((SlaveTC)context.GroupMembership).Master : null;
             }
             else if (toolEvent == GUIEvents.EditNetwork)
             {
