@@ -119,6 +119,11 @@ namespace Tests
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
         }
 
+        private T Member<T>(string name)
+        {
+            return (T)typeof(TCExecutor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context.Executor);
+        }
+
         /// <summary>
         /// J17, J15: a worker's presence sent to a subnet broadcast address reaches the master.
         /// </summary>
@@ -179,6 +184,38 @@ namespace Tests
                 else
                     File.Delete(file);
             }
+        }
+
+        /// <summary>
+        /// J16: right after RUN the master's GUI still waits for its Ready and the worker's last
+        /// presence says ProtocolParsed; the running page stays until both have run and ended.
+        /// </summary>
+        [Fact]
+        public void MasterWaitsUntilTheUnitsHaveRunAndEnded()
+        {
+            TCExecutor executor = context.Executor;
+            StateMachine.StateMachine gui = Member<StateMachine.StateMachine>("gui"), groupMode = Member<StateMachine.StateMachine>("groupMode");
+            SlaveTC worker = new SlaveTC { SerialNumber = "TC-W", RequestLock = true, IsLocked = true, LastLockedAt = DateTime.Now, LastSeenAt = DateTime.Now, Status = SlaveStatus.ProtocolParsed };
+            MasterTC master = new MasterTC();
+            master.Slaves.Add(worker);
+            context.GroupMembership = master;
+            context["ChipCount"] = 2;
+            executor.CurrentActiveStates[gui] = Member<StateMachine.State>("readyProtocolState");
+            executor.StateMachines.RemoveAll(m => m != groupMode);
+            context.SlaveEnv.Start("SLAVE");
+            executor.Start("Executor");
+            while (executor.CurrentActiveStates[groupMode] == null)
+                Thread.Sleep(10);
+            executor.CurrentActiveStates[groupMode] = Member<StateMachine.State>("slavesRunningScreen");
+            executor.QueueEvent(MasterGUIEvents.RefreshSlavesProtocolStatus);
+            Thread.Sleep(2500);
+            Assert.Same(Member<StateMachine.State>("waitingForSlavesProtocolDone"), executor.CurrentActiveStates[groupMode]);
+
+            worker.Status = SlaveStatus.ProtocolRunDone;
+            executor.CurrentActiveStates[gui] = Member<StateMachine.State>("runCompleteScreen");
+            for (int i = 0; i < 30 && executor.CurrentActiveStates[groupMode] != Member<StateMachine.State>("slavesDoneScreen"); i++)
+                Thread.Sleep(100);
+            Assert.Same(Member<StateMachine.State>("slavesDoneScreen"), executor.CurrentActiveStates[groupMode]);
         }
     }
 }

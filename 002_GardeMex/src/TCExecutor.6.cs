@@ -1507,21 +1507,22 @@ namespace GardeMex {
                         delegate() {
                             int numSlaves = (int)context["ChipCount"];
                             int numDone = 0;
-                            // A worker counts as done as soon as it is not running a protocol.
-                            // That includes one that dropped out or lost its lock, so a vanished
-                            // unit cannot hold this wait open.
+                            // A worker counts as done as soon as it is neither running a protocol
+                            // nor still waiting for Ready (ProtocolParsed). That includes one that
+                            // dropped out or lost its lock, so a vanished unit cannot hold this wait open.
                             foreach (SlaveTC slave in ((GroupMaster)context.GroupMembership).Slaves) {
                                 if (slave.RequestLock) {
-                                    if (!slave.IsPresent || !slave.IsLocked || slave.Status != SlaveStatus.RunningProtocol) {
+                                    if (!slave.IsPresent || !slave.IsLocked || (slave.Status != SlaveStatus.RunningProtocol && slave.Status != SlaveStatus.ProtocolParsed)) {
                                         numDone++;
                                     }
                                 }
                             }
 
 
-                            // The master counts as finished whenever it is not in RunningProtocol,
-                            // whatever its final status.
-                            if (CurrentSlaveStatus != SlaveStatus.RunningProtocol) {
+                            // The master counts as finished whenever it is neither in RunningProtocol
+                            // nor in ProtocolParsed, whatever its final status.
+                            SlaveStatus masterStatus = CurrentSlaveStatus;
+                            if (masterStatus != SlaveStatus.RunningProtocol && masterStatus != SlaveStatus.ProtocolParsed) {
                                 numDone++;
                             }
                               
