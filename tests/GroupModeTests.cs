@@ -1,9 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using GardeMex;
+using Microsoft.Win32;
 using Xunit;
+using AppContext = GardeMex.AppContext;
 
 namespace Tests
 {
@@ -63,6 +68,154 @@ namespace Tests
             Assert.True(slave.IsPresent);
             slave.LastSeenAt = DateTime.Now.AddSeconds(-SlaveTC.PresenceTimeoutSecs - 1);
             Assert.False(slave.IsPresent);
+        }
+    }
+
+    /// <summary>
+    /// The test process's AppContext as the unit TC-M, its group messages sent to the loopback's
+    /// broadcast address 127.255.255.255, with a TCExecutor built on it whose machines do not run.
+    /// </summary>
+    public class GroupContext : IDisposable
+    {
+        public readonly AppContext Context;
+
+        public GroupContext()
+        {
+            // A registry of its own unless the run gives one; Mono reads this at the first registry use.
+            if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N")));
+            Registry.SetValue(PathManager.RegistryRoot, "GroupBroadcastAddress", "127.255.255.255");
+            Context = ValidatorContext.Shared;
+            Context.SoftwareConfiguration = new SoftwareConfiguration();
+            Context.SoftwareConfiguration.SerialNumber = "TC-M";
+            Context.NetworkConfiguration = new NetworkConfiguration();
+            new TCExecutor(Context);
+        }
+
+        public void Dispose()
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Pelmemex\TCApplication", true))
+                key.DeleteValue("GroupBroadcastAddress", false);
+        }
+    }
+
+    [Collection("AppContext")]
+    public class GroupModeContextTests : IClassFixture<GroupContext>, IDisposable
+    {
+        private readonly AppContext context;
+
+        public GroupModeContextTests(GroupContext fixture)
+        {
+            context = fixture.Context;
+        }
+
+        public void Dispose()
+        {
+            context.GroupMembership = null;
+        }
+
+        private static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        private T Member<T>(string name)
+        {
+            return (T)typeof(TCExecutor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context.Executor);
+        }
+
+        /// <summary>
+        /// J17, J15: a worker's presence sent to a subnet broadcast address reaches the master.
+        /// </summary>
+        [Fact]
+        public void MasterHearsAWorkerThroughABroadcastAddress()
+        {
+            SlaveTC worker = new SlaveTC { SerialNumber = "TC-W" };
+            MasterTC master = new MasterTC();
+            master.Slaves.Add(worker);
+            context.GroupMembership = master;
+            context.SendUDPRequestMessage(new UDPPresenceMessage("TC-W", "Bench 2", true, SlaveStatus.Unloaded, null, null));
+            for (int i = 0; i < 50 && !worker.IsPresent; i++)
+                Thread.Sleep(100);
+            Assert.True(worker.IsPresent);
+            Assert.Equal("Bench 2", worker.Name);
+        }
+
+        /// <summary>
+        /// J15: EDIT WORKERS, ADD clears the discovered units before the add screen was ever shown.
+        /// </summary>
+        [Fact]
+        public void AddBeforeTheAddScreenWasShown()
+        {
+            new AddMoreSlavesScreen().Initialize(context);
+            EditSlavesListScreen list = new EditSlavesListScreen();
+            list.Initialize(context);
+            Click(list.Controls.Find("addButton", true)[0]);
+        }
+
+        /// <summary>
+        /// J15: SAVE on a worker keeps its master in GroupConfig.xml, read back as at the next boot.
+        /// </summary>
+        [Fact]
+        public void WorkerKeepsItsMasterOnSave()
+        {
+            string file = PathManager.GroupMembershipConfigurationFile;
+            byte[] old = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            SlaveTC worker = new SlaveTC { SerialNumber = "TC-M", Master = new GroupMaster { SerialNumber = "TC-A" } };
+            context.GroupMembership = worker;
+            try
+            {
+                ToolsScreen tools = new ToolsScreen();
+                tools.Initialize(context);
+                foreach (Control button in tools.Controls)
+                    if ((string)button.Tag == GUIEvents.EditGroupMode)
+                        Click(button);
+                GroupModeConfigurationScreen screen = new GroupModeConfigurationScreen();
+                screen.Initialize(context);
+                screen.UpdateScreen(true);
+                Click(screen.Controls.Find("saveButton", true)[0]);
+                context.QUAROTO.LoadGroupMembershipConfiguration();
+                Assert.Equal("TC-A", ((SlaveTC)context.GroupMembership).Master?.SerialNumber);
+            }
+            finally
+            {
+                if (old != null)
+                    File.WriteAllBytes(file, old);
+                else
+                    File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// J16: right after RUN the master's GUI still waits for its Ready and the worker's last
+        /// presence says ProtocolParsed; the running page stays until both have run and ended.
+        /// </summary>
+        [Fact]
+        public void MasterWaitsUntilTheUnitsHaveRunAndEnded()
+        {
+            TCExecutor executor = context.Executor;
+            StateMachine.StateMachine gui = Member<StateMachine.StateMachine>("gui"), groupMode = Member<StateMachine.StateMachine>("groupMode");
+            SlaveTC worker = new SlaveTC { SerialNumber = "TC-W", RequestLock = true, IsLocked = true, LastLockedAt = DateTime.Now, LastSeenAt = DateTime.Now, Status = SlaveStatus.ProtocolParsed };
+            MasterTC master = new MasterTC();
+            master.Slaves.Add(worker);
+            context.GroupMembership = master;
+            context["ChipCount"] = 2;
+            executor.CurrentActiveStates[gui] = Member<StateMachine.State>("readyProtocolState");
+            executor.StateMachines.RemoveAll(m => m != groupMode);
+            context.SlaveEnv.Start("SLAVE");
+            executor.Start("Executor");
+            while (executor.CurrentActiveStates[groupMode] == null)
+                Thread.Sleep(10);
+            executor.CurrentActiveStates[groupMode] = Member<StateMachine.State>("slavesRunningScreen");
+            executor.QueueEvent(MasterGUIEvents.RefreshSlavesProtocolStatus);
+            Thread.Sleep(2500);
+            Assert.Same(Member<StateMachine.State>("waitingForSlavesProtocolDone"), executor.CurrentActiveStates[groupMode]);
+
+            worker.Status = SlaveStatus.ProtocolRunDone;
+            executor.CurrentActiveStates[gui] = Member<StateMachine.State>("runCompleteScreen");
+            for (int i = 0; i < 30 && executor.CurrentActiveStates[groupMode] != Member<StateMachine.State>("slavesDoneScreen"); i++)
+                Thread.Sleep(100);
+            Assert.Same(Member<StateMachine.State>("slavesDoneScreen"), executor.CurrentActiveStates[groupMode]);
         }
     }
 }
