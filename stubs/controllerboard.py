@@ -14,6 +14,8 @@ answers every command of MicrocontrollerDevice from a simulated board:
 - EEPROM words (ee) kept in memory, erased (0xFFFF) at start, read/written between ee B and ee E;
 - `rtd` messages while a display mode >= 0 is on (temp D mode [decimation]), every
   decimation x 125 ms;
+- the chuck temperature written to the file chuck.txt in the working directory at every tick (the
+  temperature test fixture, stubs/ftd2xx.c, reads it);
 - an unsolicited `error` message (IntParameter errno) when the file board-error appears in the
   working directory (its content is the errno, 30 when empty); the file is then removed.
 Commands are answered Ack then Done; an unknown name gets Nack UnknownName, a malformed message or
@@ -83,6 +85,9 @@ class Board:
 
     def tick(self):
         self.advance()
+        with open('chuck.tmp', 'w') as f:
+            f.write('%.3f\n' % self.chuck)
+        os.replace('chuck.tmp', 'chuck.txt')
         if self.display >= 0 and self.t >= self.next_rtd:
             self.next_rtd = self.t + TICK * max(1, self.decimation)
             if self.display == 2:

@@ -10,7 +10,7 @@ namespace Tests
 {
     /// <summary>
     /// TCBoard and BarcodeReader against the board and reader stand-ins, started by stubs/devices.sh
-    /// behind COM2 and COM3 in a fresh folder. Mono's SerialPort opens a pty only with the pty shim
+    /// behind COM2 and COM3 in a fresh folder, and TemperatureBoard against the fixture (stubs/ftd2xx.c) on that board. Mono's SerialPort opens a pty only with the pty shim
     /// preloaded, which cannot reach the running test host: each scenario (BoardScenarios) runs in
     /// a child mono process, the csharp shell, with LD_PRELOAD set, in that folder, and prints
     /// "passed" when it returns.
@@ -78,6 +78,12 @@ namespace Tests
         {
             Run("ReadBarcodes");
         }
+
+        [Fact]
+        public void FixtureReadsTheChuckItLiesOnAndIsNotFoundUnplugged()
+        {
+            Run("ReadFixture");
+        }
     }
 
     /// <summary>The scenarios that TCBoardTests runs in the child process.</summary>
@@ -121,6 +127,34 @@ namespace Tests
             finally
             {
                 reader.Close();
+            }
+        }
+
+        /// <summary>The fixture (stubs/ftd2xx.c) under the board stand-in's chuck, opened as TCController.OpenTTF does.</summary>
+        public static void ReadFixture()
+        {
+            TemperatureBoard fixture = new TemperatureBoard();
+            File.WriteAllText("no-ttf", "");
+            Assert.Equal("Failed to open device.", Assert.Throws<Exception>(() => fixture.Open()).Message);
+            File.Delete("no-ttf");
+            TemperaturePoint point = null;
+            fixture.TemperaturePointReceived += delegate(object sender, TemperaturePoint e) { point = e; };
+            fixture.Open();
+            try
+            {
+                fixture.SetDataStreamOff(true);
+                fixture.LoadConfiguration();
+                fixture.SetDataStreamOff(false);
+                Assert.Equal("STF", fixture.Configuration.IHSType);
+                Assert.True(SpinWait.SpinUntil(() => point != null, 2000));
+                // Each sensor's raw counts through the fit of the fixture's own calibration points: 0.5 C under the chuck.
+                double chuck = double.Parse(File.ReadAllText("chuck.txt"), System.Globalization.CultureInfo.InvariantCulture);
+                foreach (double temperature in point.Temperatures)
+                    Assert.Equal(chuck - 0.5, temperature, 2);
+            }
+            finally
+            {
+                fixture.Close();
             }
         }
     }
