@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
 using FirmwareInterface;
+using GardeMex;
+using StateMachine;
 using Xunit;
 using ZaltaDex;
 
@@ -85,6 +91,36 @@ namespace Tests
                 ntc.Calibrations.Add(new TemperatureBoardCalibrationPoint { Temperature = kelvin(r) - 273.15, Values = new[] { r * 268435456 / 48500 } });
             board.UpdateConfiguration(ntc);
             Assert.Equal(kelvin(6000) - 273.15, board.GetThermistorCalibratedValue(0, 6000.0 * 268435456 / 48500), 3);
+        }
+
+        [Fact]
+        public void ManualCalibrationBackGoesToThePointBeforeAndFromTheFirstToTheStart()
+        {
+            // The executor alone: the commands for the screens and the board wait in the environments, never started.
+            GardeMex.AppContext context = (GardeMex.AppContext)FormatterServices.GetUninitializedObject(typeof(GardeMex.AppContext));
+            typeof(GardeMex.AppContext).GetField("tempValues", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, new Dictionary<string, object>());
+            TCExecutor executor = new TCExecutor(context);
+            Func<string, object> field = name => typeof(TCExecutor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(executor);
+            StateMachine.StateMachine gui = (StateMachine.StateMachine)field("gui");
+            HardwareConfiguration hardware = HardwareConfiguration.CreateDefaultConfiguration();
+            hardware.ApplyCalibration(HardwareCalibrationConfiguration.CreateDefaultConfiguration());
+            ActiveHardwareCalibrationInfo info = new ActiveHardwareCalibrationInfo(hardware);
+            context["ActiveCalibrationInfo"] = info;
+            executor.Start("Executor");
+            Assert.True(SpinWait.SpinUntil(() => executor.CurrentActiveStates[gui] != null, 5000));
+
+            // At "set temperature to 35 C (2/4)": BACK, then CONTINUE sets 10 C (1/4).
+            info.CurrentIndex = 1;
+            executor.CurrentActiveStates[gui] = (State)field("calibrationSetTempScreenStart");
+            executor.QueueEvent(GUIEvents.Back);
+            executor.QueueEvent(GUIEvents.Next);
+            Assert.True(SpinWait.SpinUntil(() => executor.CurrentActiveStates[gui] == field("calibrationSetTempScreen"), 5000));
+            Assert.Equal(0, info.CurrentIndex);
+
+            // BACK twice from there: to "(1/4)", then to the start screen.
+            executor.QueueEvent(GUIEvents.Back);
+            executor.QueueEvent(GUIEvents.Back);
+            Assert.True(SpinWait.SpinUntil(() => executor.CurrentActiveStates[gui] == field("calibrationStartScreen"), 5000));
         }
     }
 }

@@ -1409,14 +1409,14 @@ namespace GardeMex
 			calibrationScreensOn.Transitions.Add(new Transition(calibrationSetTemperatureJunction, calibrationEndScreen));
 				                    		
 			// Back from a point returns to the start screen when the index, already decremented,
-			// is 0 or the info is missing. Otherwise it stays on the set-temperature start for the
-			// earlier point.
+			// is below 0 (Back from the first point) or the info is missing. Otherwise it stays on the
+			// set-temperature start for the earlier point.
 			t = new Transition(calibrationBackJunction, calibrationStartScreen);
 			t.Condition = new DelegateCondition(delegate()
 				                                    		{
 				                                    			ActiveHardwareCalibrationInfo info = (ActiveHardwareCalibrationInfo)context["ActiveCalibrationInfo"];
 				                                    			
-				                                    			if(info != null && info.CurrentIndex > 0)
+				                                    			if(info != null && info.CurrentIndex >= 0)
 				                                    				return false;
 			                                    	  				return true;
 			                                    	  });
@@ -1428,16 +1428,14 @@ namespace GardeMex
 			calibrationSetTempScreenStart.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Set temperature start", delegate {   guiEnv.SwitchScreen(Screens.CalibrationScreen, ScreenStates.CalibrateSetTempStart);})));
 			
 			t = new Transition(calibrationSetTempScreenStart, calibrationBackJunction, GUIEvents.Back);
-			// Decrements before the back junction evaluates, with a floor of 0. From index 2, Back
-			// gives 1 and repeats point 1. From index 1 it gives 0 and the junction returns to
-			// calibrationStartScreen, whose entry queues Unload again.
+			// Decrements before the back junction evaluates. From index 2, Back gives 1 and repeats
+			// point 1; from index 1 it gives 0 and repeats point 0. From index 0 it gives -1 and the
+			// junction returns to calibrationStartScreen, whose entry queues Unload again.
 			t.TransitionActions.Add(new DelegateAction("Decrement current index", delegate(StateMachineEnvironment e,
 				                                                                              TriggerEvent ev)
 			                                           {
 			                                           	ActiveHardwareCalibrationInfo info = (ActiveHardwareCalibrationInfo)context["ActiveCalibrationInfo"];
 			                                           	info.CurrentIndex--;
-			                                           	if(info.CurrentIndex < 0)
-			                                           		info.CurrentIndex = 0;
 			                                           }));
 			calibrationScreensOn.Transitions.Add(t);
 			calibrationScreensOn.Transitions.Add(new Transition(calibrationSetTempScreenStart, calibrationSetTempScreen, GUIEvents.Next));
