@@ -11,10 +11,15 @@ namespace GardeMex
 	public class CalibrationScreen : HalfScreenControl
 	{
         /// <summary>
-        /// Last state the layout was built for. UpdateScreen rebuilds the layout only when
-        /// context.ScreenState differs from it.
+        /// Last state the layout was built for. UpdateScreen rebuilds the layout when
+        /// context.ScreenState differs from it or the point differs from lastPoint.
         /// </summary>
         private ScreenStates lastScreenState;
+        /// <summary>
+        /// Calibration point the layout was built for: BACK moves to the point before without a
+        /// change of state, so a change of point rebuilds the layout too.
+        /// </summary>
+        private int lastPoint;
         /// <summary>
         /// Events the two buttons queue, chosen per state in UpdateScreen. continueButton_Click
         /// also checks for TCEvents.Load to reset the board first.
@@ -253,8 +258,10 @@ namespace GardeMex
             // first update heaters panel
             UpdatePanelHeaters();
 
-            // then update UI based on current state
-            if (this.lastScreenState != context.ScreenState)
+            // then update UI based on current state and point
+            ActiveHardwareCalibrationInfo info = context["ActiveCalibrationInfo"] as ActiveHardwareCalibrationInfo;
+            int point = info != null ? info.CurrentIndex : -1;
+            if (this.lastScreenState != context.ScreenState || this.lastPoint != point)
             {
                 this.SuspendLayout();
 
@@ -377,6 +384,7 @@ namespace GardeMex
                 
                 this.ResumeLayout();
                 this.lastScreenState = context.ScreenState;
+                this.lastPoint = point;
             }
         }
 
