@@ -206,7 +206,7 @@ namespace GardeMex
                 {
                     foreach (TempRecord record in records)
                     {
-                        sw.WriteLine("{0}, {0},{1},{2},{3},{4}", record.Timestamp, record.ChuckTemp, record.HeatsinkTemp, record.DutyCycle, record.HeaterDutyCycle);
+                        sw.WriteLine("{0},{1},{2},{3},{4}", record.Timestamp, record.ChuckTemp, record.HeatsinkTemp, record.DutyCycle, record.HeaterDutyCycle);
                     }
                 }
                 if (handler == null)
