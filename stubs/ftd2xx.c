@@ -7,7 +7,7 @@
    88 starts and 33 stops its stream, a frame (FF 13 13 13, 16 raw counts little-endian, 43) every 250 ms.
    Its sensors read the chuck temperature that the board stand-in (controllerboard.py) writes to chuck.txt
    in the working directory, 0.5 C lower (the chip side of the plate); without that file it sends no frame.
-   A thermistor of R25 10 kOhm (each sensor off by up to 3 %), B 3950 K, counts R * 2^28 / 48500.
+   Sensor s is a thermistor of R25 10 kOhm x (1 + 0.004 (s - 8)), B 3950 K, counted as R * 2^28 / 48500.
    The fixture is unplugged while the file no-ttf is in the working directory. */
 #include <math.h>
 #include <pthread.h>
