@@ -242,17 +242,27 @@ namespace Tests
         }
 
         /// <summary>
-        /// J4: pause at the next temperature step, resume, pause again, stay paused for over a
-        /// minute (the chip released), then abort: the run ends as aborted, without a vacuum
-        /// error, and no run time was counted for the pause.
+        /// J4: pause at the next temperature step; a resume with the chip taken away stops at the
+        /// resume load error, and with the chip back it resumes. Pause again, stay paused for over
+        /// a minute, then abort: the run ends as aborted, with no vacuum error for the released
+        /// chip, and no run time was counted for the pause.
         /// </summary>
         public static void PauseResumeAndAbortWhilePaused()
         {
-            Boot(delegate { }, Protocol("Cycles", null, 6, 3, 30, 3, 27));
+            Boot(delegate(HardwareConfiguration hardware, SoftwareConfiguration software)
+                {
+                    hardware.HasBarcode = true;
+                    hardware.SupportedChips.Add("TC1");
+                }, Protocol("Cycles", null, 6, 3, 30, 3, 27));
             int runTime = context.CurrentTotalRunTime;
             Load("TC1-0001234", SlaveStatus.Loaded);
             Start("Cycles", SlaveStatus.RunningProtocol);
             Tap("pictureBox1", () => context.Executor.CurrentProtocolRunStatus == ProtocolRunStatus.Paused);
+            File.Delete("chip.txt");
+            Tap("pictureBox1", () => context.Executor.CurrentProtocolRunStatus == ProtocolRunStatus.ResumingLoadError);
+            Thread.Sleep(25000);
+            Assert.Equal(ProtocolRunStatus.ResumingLoadError, context.Executor.CurrentProtocolRunStatus);
+            File.WriteAllText("chip.txt", "TC1-0001234\n");
             Tap("pictureBox1", () => context.Executor.CurrentProtocolRunStatus == ProtocolRunStatus.Running);
             Tap("pictureBox1", () => context.Executor.CurrentProtocolRunStatus == ProtocolRunStatus.Paused);
             Thread.Sleep(65000);
@@ -261,6 +271,7 @@ namespace Tests
             WaitFor(() => context.Executor.CurrentSlaveStatus == SlaveStatus.ProtocolRunDone, 30, "run complete");
             RunCompleteScreen screen = Shown<RunCompleteScreen>();
             Assert.Equal("Cycles was aborted", ((Control)Field(screen, "fluidLabel1")).Text);
+            Assert.Empty(context.Errors);
             Assert.Equal(runTime, context.CurrentTotalRunTime);
 
             // The screen's minute tick counts whole hours past a day.

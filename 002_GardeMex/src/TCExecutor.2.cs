@@ -332,6 +332,7 @@ namespace GardeMex
                    {
                    })));
             protocolRunningState.Transitions.Add(tt);
+            protocolRunningState.Transitions.Add(new Transition(resumingTC, protocolIdle, TCEvents.LoadBarcodeError));
 
 
             protocolRunningState.Transitions.Add(new Transition(resumingTC, resumingJunction, TCEvents.TCResumed));
@@ -485,12 +486,13 @@ namespace GardeMex
                         QueueEvent(TCEvents.TCStateSaved);
                     }
 
-                    if (!IsVacuumDisabled && !context.IsPauseRequested && !context.IsAbortRequested)
+                    if (!IsVacuumDisabled && !context.IsAbortRequested && CurrentActiveStates[tc] != protocolIdle)
                     {
-                        // A reading above VacuumThreshold counts as vacuum loss; a paused or
-                        // aborting run has released the chip. The error is added once, on the
-                        // second such tick. VacuumErrorCount is never reset here, so later ticks
-                        // add nothing.
+                        // protocolIdle (paused, or a resume whose load failed) and an aborting run
+                        // have released the chip.
+                        // A reading above VacuumThreshold counts as vacuum loss. The error is
+                        // added once, on the second such tick. VacuumErrorCount is never reset
+                        // here, so later ticks add nothing.
                         if (context.CurrentVacuum > context.VacuumThreshold)
                         {
                             context.VacuumErrorCount += 1;

@@ -434,6 +434,7 @@ namespace GardeMex
 			t = new Transition(resumingScreen, resumingLoadErrorScreen, TCEvents.LoadError);
 			t.TransitionActions.Add(new CommandAction(new DelegateCommand( "pause run again", delegate { })));
 			guiOn.Transitions.Add(t);
+			guiOn.Transitions.Add(new Transition(resumingScreen, resumingLoadErrorScreen, TCEvents.LoadBarcodeError));
 		
 			// From a resume load error the operator can retry the resume, which re-enters
 			// resumingScreen and queues ResumeTC again.
