@@ -187,6 +187,119 @@ namespace Tests
         }
 
         /// <summary>
+        /// The executor running the group-mode machine alone, started once for the tests that use it.
+        /// </summary>
+        private StateMachine.StateMachine GroupModeMachine()
+        {
+            TCExecutor executor = context.Executor;
+            StateMachine.StateMachine groupMode = Member<StateMachine.StateMachine>("groupMode");
+            if (executor.CurrentActiveStates[groupMode] == null)
+            {
+                executor.StateMachines.RemoveAll(m => m != groupMode);
+                context.SlaveEnv.Start("SLAVE");
+                executor.Start("Executor");
+                while (executor.CurrentActiveStates[groupMode] == null)
+                    Thread.Sleep(10);
+            }
+            return groupMode;
+        }
+
+        /// <summary>
+        /// J17: a worker whose configuration names its master takes the lock from that master only.
+        /// </summary>
+        [Fact]
+        public void WorkerTakesTheLockFromItsMasterOnly()
+        {
+            context.GroupMembership = new SlaveTC { SerialNumber = "TC-M", Master = new GroupMaster { SerialNumber = "TC-A" } };
+            context.CurrentGroupMode = GroupMode.Slave;
+            context.Executor.CurrentActiveStates[Member<StateMachine.StateMachine>("gui")] = Member<StateMachine.State>("unloadedScreen");
+            try
+            {
+                context.SendUDPRequestMessage(new UDPLockRequestMessage("TC-X", "TC-M", "Bench X"));
+                Thread.Sleep(1000);
+                Assert.Null(context.CurrentLockRequesterAddress);
+                context.SendUDPRequestMessage(new UDPLockRequestMessage("TC-A", "TC-M", "Bench A"));
+                for (int i = 0; i < 50 && context.CurrentLockRequesterAddress == null; i++)
+                    Thread.Sleep(100);
+                Assert.Equal("TC-A", context.CurrentLockRequesterAddress);
+            }
+            finally
+            {
+                context.CurrentGroupMode = GroupMode.Single;
+                context.CurrentLockRequesterAddress = null;
+            }
+        }
+
+        /// <summary>
+        /// The units' reports for one check: the workers given, each followed by its chip and
+        /// status, report once the check has started; the master machine then ends in expected.
+        /// </summary>
+        private void Check(string masterEvent, string expected, params object[] reports)
+        {
+            TCExecutor executor = context.Executor;
+            StateMachine.StateMachine groupMode = GroupModeMachine();
+            foreach (SlaveTC slave in context.groupMaster.Slaves)
+            {
+                slave.LastSeenAt = slave.LastLockedAt = DateTime.Now;
+                slave.IsLocked = true;
+            }
+            for (int i = 0; i < reports.Length; i += 3)
+                ((SlaveTC)reports[i]).Status = SlaveStatus.Closed;
+            executor.QueueEvent(masterEvent);
+            for (int i = 0; i < reports.Length; i += 3)
+            {
+                SlaveTC slave = (SlaveTC)reports[i];
+                Assert.True(SpinWait.SpinUntil(() => slave.Status == SlaveStatus.Busy, 5000), "check started");
+                slave.ChipBarcode = (string)reports[i + 1];
+                slave.Status = (SlaveStatus)reports[i + 2];
+            }
+            Assert.True(SpinWait.SpinUntil(() => executor.CurrentActiveStates[groupMode] == Member<StateMachine.State>(expected), 15000), expected);
+        }
+
+        /// <summary>
+        /// J16: the load is checked again (RETRY) for the units that failed; the master counts only
+        /// when it failed too, and chips of another kind are refused on the retry as at first, the
+        /// units asked to take part listed, not a known unit left out.
+        /// </summary>
+        [Fact]
+        public void MasterRetriesTheUnitsThatFailedAndRefusesChipsOfAnotherKind()
+        {
+            SlaveTC w1 = new SlaveTC { SerialNumber = "TC-W1", RequestLock = true }, w2 = new SlaveTC { SerialNumber = "TC-W2", RequestLock = true };
+            SlaveTC w3 = new SlaveTC { SerialNumber = "TC-W3" };
+            MasterTC master = new MasterTC();
+            master.Slaves.AddRange(new[] { w1, w2, w3 });
+            context.GroupMembership = master;
+            context["ChipCount"] = 3;
+            context.CurrentBarcode = "TC1-000001";
+            StateMachine.StateMachine groupMode = GroupModeMachine();
+            context.Executor.CurrentActiveStates[Member<StateMachine.StateMachine>("gui")] = Member<StateMachine.State>("experimentScreen");
+            context.Executor.CurrentActiveStates[groupMode] = Member<StateMachine.State>("unloadLoadSlavesScreen");
+            try
+            {
+                Check(MasterGUIEvents.SlavesLoad, "loadSlavesError", w1, "TC1-000002", SlaveStatus.Loaded, w2, "TC2-000003", SlaveStatus.Loaded);
+                Assert.Equal(new[] { w1, w2 }, (List<SlaveTC>)context["SlavesErrorList"]);
+                Assert.True((bool)context["SlavesErrorListIncludesMaster"]);
+                Check(MasterGUIEvents.SlavesLoad, "loadSlavesError", w1, "TC1-000002", SlaveStatus.Loaded, w2, "TC2-000003", SlaveStatus.Loaded);
+
+                Check(MasterGUIEvents.SlavesLoad, "loadSlavesError", w1, "TC1-000002", SlaveStatus.Loaded, w2, "", SlaveStatus.LoadError);
+                Assert.Equal(new[] { w2 }, (List<SlaveTC>)context["SlavesErrorList"]);
+                Assert.False((bool)context["SlavesErrorListIncludesMaster"]);
+                Check(MasterGUIEvents.SlavesLoad, "loadSlavesError", w2, "", SlaveStatus.LoadError);
+                w3.ChipBarcode = "TC9-000009";
+                Check(MasterGUIEvents.SlavesLoad, "selectSlavesExperimentScreen", w2, "TC1-000004", SlaveStatus.Loaded);
+
+                // The unload checked again for the worker that failed, the master unloaded.
+                context.Executor.CurrentActiveStates[Member<StateMachine.StateMachine>("gui")] = Member<StateMachine.State>("unloadedScreen");
+                Check(MasterGUIEvents.SlavesUnload, "unloadSlavesError", w1, "", SlaveStatus.Unloaded, w2, "", SlaveStatus.UnloadError);
+                Check(MasterGUIEvents.SlavesUnload, "unloadSlavesError", w2, "", SlaveStatus.UnloadError);
+            }
+            finally
+            {
+                context.CurrentBarcode = null;
+            }
+        }
+
+        /// <summary>
         /// J16: right after RUN the master's GUI still waits for its Ready and the worker's last
         /// presence says ProtocolParsed; the running page stays until both have run and ended.
         /// </summary>
@@ -194,18 +307,13 @@ namespace Tests
         public void MasterWaitsUntilTheUnitsHaveRunAndEnded()
         {
             TCExecutor executor = context.Executor;
-            StateMachine.StateMachine gui = Member<StateMachine.StateMachine>("gui"), groupMode = Member<StateMachine.StateMachine>("groupMode");
+            StateMachine.StateMachine gui = Member<StateMachine.StateMachine>("gui"), groupMode = GroupModeMachine();
             SlaveTC worker = new SlaveTC { SerialNumber = "TC-W", RequestLock = true, IsLocked = true, LastLockedAt = DateTime.Now, LastSeenAt = DateTime.Now, Status = SlaveStatus.ProtocolParsed };
             MasterTC master = new MasterTC();
             master.Slaves.Add(worker);
             context.GroupMembership = master;
             context["ChipCount"] = 2;
             executor.CurrentActiveStates[gui] = Member<StateMachine.State>("readyProtocolState");
-            executor.StateMachines.RemoveAll(m => m != groupMode);
-            context.SlaveEnv.Start("SLAVE");
-            executor.Start("Executor");
-            while (executor.CurrentActiveStates[groupMode] == null)
-                Thread.Sleep(10);
             executor.CurrentActiveStates[groupMode] = Member<StateMachine.State>("slavesRunningScreen");
             executor.QueueEvent(MasterGUIEvents.RefreshSlavesProtocolStatus);
             Thread.Sleep(2500);

@@ -135,10 +135,9 @@ namespace Tests
         {
             TemperatureBoard fixture = new TemperatureBoard();
             File.WriteAllText("no-ttf", "");
-            Assert.Equal("Failed to open device.", Assert.Throws<Exception>(() => fixture.Open()).Message);
+            Assert.Equal("Failed to find device", Assert.Throws<Exception>(() => fixture.Open()).Message);
             File.Delete("no-ttf");
             TemperaturePoint point = null;
-            fixture.TemperaturePointReceived += delegate(object sender, TemperaturePoint e) { point = e; };
             fixture.Open();
             try
             {
@@ -146,6 +145,9 @@ namespace Tests
                 fixture.LoadConfiguration();
                 fixture.SetDataStreamOff(false);
                 Assert.Equal("STF", fixture.Configuration.IHSType);
+                // Polled with no subscriber, then received.
+                Assert.True(SpinWait.SpinUntil(() => fixture.ReadTemperatures() != null, 2000));
+                fixture.TemperaturePointReceived += delegate(object sender, TemperaturePoint e) { point = e; };
                 Assert.True(SpinWait.SpinUntil(() => point != null, 2000));
                 // Each sensor's raw counts through the fit of the fixture's own calibration points: 0.5 C under the chuck.
                 double chuck = double.Parse(File.ReadAllText("chuck.txt"), System.Globalization.CultureInfo.InvariantCulture);

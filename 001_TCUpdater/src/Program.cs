@@ -47,14 +47,15 @@ namespace TCUpdater
 					string hexbootPath = args[3].Trim();
 					string hexfwPath = args[4].Trim();
 
+					// Both files are loaded before the controller is reset, so a missing or bad
+					// file leaves the controller as it is.
+					BootHexFile hexboot = BootHexFile.Load(hexbootPath);
+					HexFile firmwarehex = HexFile.Load(hexfwPath);
 					serial = new SerialPortBootInterface(baudRate, port);
 					serial.ProgramProgressUpdated += new EventHandler(serial_ProgramProgressUpdated);
 					SetOperationProgress(0);
 					serial.Open();
-					// The controller is reset before loading the boot hex, so a missing or bad
-					// boot file is only detected after the reset.
 					serial.Reset(94);
-					BootHexFile hexboot = BootHexFile.Load(hexbootPath);
 					SetOperationProgress(3);
 					serial.Purge();
 					// The port buffers are purged before auto-baud locking and again after the
@@ -67,7 +68,6 @@ namespace TCUpdater
 					Thread.Sleep(4000);
 					serial.VerifyEcho();
 					SetOperationProgress(10);
-					HexFile firmwarehex = HexFile.Load(hexfwPath);
 					serial.Program(firmwarehex);
 					Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Pelmemex\TCBootLoader", "LastFirmwareUpdateOK", 1);
 					Console.WriteLine("Flash update success");

@@ -41,7 +41,9 @@ namespace GardeMex
         {
             base.ShowScreen();
 
-            // Clear
+            // Clear; the old boxes are disposed with their window handles.
+            foreach (FluidRadioButton checkbo in checkBoxes)
+                checkbo.Dispose();
             checkBoxes.Clear();
             // Every showing starts from an empty grid with nothing selected; UpdateList then
             // rebuilds it from the discovered units.
@@ -101,6 +103,7 @@ namespace GardeMex
                 foreach (FluidRadioButton check in removeBoxes)
                 {
                     this.checkBoxes.Remove(check);
+                    check.Dispose();
                 }
 
                 // Determine all the slaves we still don't have
@@ -188,7 +191,9 @@ namespace GardeMex
 
         private void tryAgainButton_Click(object sender, EventArgs e)
         {
-            // Clear
+            // Clear; the old boxes are disposed with their window handles.
+            foreach (FluidRadioButton checkbo in checkBoxes)
+                checkbo.Dispose();
             checkBoxes.Clear();
             this.panel1.Controls.Clear();
 

@@ -73,9 +73,9 @@ namespace GardeMex
                 panelTags.Controls.Add(cb);
 
                 y += 30;
-                // Rows are 30 px, so a column wraps after 11 rows. The 11th row starts at y = 300,
-                // which takes y to 330, past the panel height of 322.
-                if (y > panelTags.Height)
+                // Rows are 30 px, so a column wraps after 10 rows: an 11th row from y = 300 would
+                // end at 330, past the panel height of 322.
+                if (y + 30 > panelTags.Height)
                 {
                     x += w;
                     y = 0;
@@ -100,8 +100,8 @@ namespace GardeMex
 
         private void createTagButton_Click(object sender, EventArgs e)
         {
-            // This counts only the tags offered here, so 30 still passes and 31 is refused.
-            if(allTags.Count > 30)
+            // The tags offered here and the protocol's own make up the system's; a 31st is refused.
+            if(allTags.Count + existingTags.Count >= 30)
             {
                 fluidLabel1.Text = "You can only have up to 30 " + tagName + " at once on the system";
                 fluidLabel1.IsError = true;

@@ -13,6 +13,12 @@ namespace GardeMex
 		/// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
 		protected override void Dispose(bool disposing)
 		{
+			// The frame timer and the window's Graphics are not components, so they go here.
+			if (disposing)
+			{
+				fTimer.Dispose();
+				graphics.Dispose();
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();

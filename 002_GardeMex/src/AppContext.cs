@@ -569,7 +569,10 @@ namespace GardeMex
                         else if (msgType == typeof(UDPLockRequestMessage))
                         {
                             var msg = UDPLockRequestMessage.Parse(receiveMessage);
+                            // A unit configured with a master takes the lock from that master only.
+                            SlaveTC self = groupMembership as SlaveTC;
                             if (msg.Target == this.SoftwareConfiguration.SerialNumber && currentGroupMode == GroupMode.Slave
+                                && (self == null || self.Master == null || self.Master.SerialNumber == msg.RequesterAddress)
                                 && ((currentLockRequesterAddress == null && IsIdle)
                                     || currentLockRequesterAddress == msg.RequesterAddress))
                             {
@@ -646,7 +649,7 @@ namespace GardeMex
                         DateTime now = DateTime.Now;
                         if ((now - lastCurrentLockRequestDateTime).TotalSeconds > 20)
                         {
-                            currentLockRequesterAddress = null;
+                            CurrentLockRequesterAddress = null;
                         }
                         
                         Thread.Sleep(1000);
@@ -1092,6 +1095,8 @@ namespace GardeMex
                     b.Save(m, ImageFormat.Bmp);
 
                     byte[] bytes = m.ToArray();
+                    m.Dispose();
+                    b.Dispose();
 
                     DispatchEvent("SNAPSHOT_TAKEN", bytes);
 

@@ -106,8 +106,8 @@ namespace GardeMex
                 catch { }
             }
 
-            // A missing value reads as 0 minutes.
-            this.previousBurnTime = new System.TimeSpan(0, (int)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Pelmemex\\TCApplication", "TotalBurnTime", 0), 0);
+            // A missing value or key reads as 0 minutes.
+            this.previousBurnTime = new System.TimeSpan(0, (int)(Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Pelmemex\\TCApplication", "TotalBurnTime", 0) ?? 0), 0);
             this.totalTimeLabel.Text = string.Format("Total burned time: {0} h {1} min", (int)this.previousBurnTime.TotalHours, this.previousBurnTime.Minutes);
             this.timeLabel.Text = "Current burned time: N/A";
         }
@@ -117,7 +117,12 @@ namespace GardeMex
             if ((board != null))
             {
                 board.MessageReceived -= new FirmwareInterface.MessageReceivedEventHandler(Board_MessageReceived);
-                board.SetTempControllerDisplayMode(-1, 8);
+                try
+                {
+                    // As on showing, a failure here is ignored so the screen still hides.
+                    board.SetTempControllerDisplayMode(-1, 8);
+                }
+                catch { }
             }
             base.HideScreen();
         }
@@ -165,7 +170,9 @@ namespace GardeMex
                 }
                 catch
                 {
-                    this.valuesLabel.Text = "[Invalid temperatures]";
+                    this.BeginInvoke(
+                        new MethodInvoker(delegate() { this.valuesLabel.Text = "[Invalid temperatures]"; })
+                        );
                 }
             }
         }
@@ -219,7 +226,7 @@ namespace GardeMex
                 this.startDate = System.DateTime.Now;
                 // Reloaded so a restart continues the stored total. Starting again mid-run resets
                 // the current-run time but keeps the minutes already written.
-                this.previousBurnTime = new System.TimeSpan(0, (int)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Pelmemex\\TCApplication", "TotalBurnTime", 0), 0);
+                this.previousBurnTime = new System.TimeSpan(0, (int)(Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Pelmemex\\TCApplication", "TotalBurnTime", 0) ?? 0), 0);
                 this.isBurning = true;
                 this.burnTimer.Enabled = true;
             }
@@ -258,8 +265,11 @@ namespace GardeMex
             {
                 context.QUAROTO.SwitchVacuum(false);
             }
-            catch
+            catch (Exception ex)
             {
+                context.LastException = ex;
+                context.LastErrorTitle = "Unable to switch vacuum";
+                context.LastError = ex.ToString();
                 context.Executor.QueueEvent(TCEvents.MajorError);
             }
         }
@@ -270,8 +280,11 @@ namespace GardeMex
             {
                 context.QUAROTO.SwitchVacuum(true);
             }
-            catch
+            catch (Exception ex)
             {
+                context.LastException = ex;
+                context.LastErrorTitle = "Unable to switch vacuum";
+                context.LastError = ex.ToString();
                 context.Executor.QueueEvent(TCEvents.MajorError);
             }
         }

@@ -110,8 +110,6 @@ namespace GardeMex
                                                                     GUIEvents.Acknowledge);
                 // This actually should go to all others slaves/master in the mode
                 context.SendUDPRequestMessage(message);
-                // This actually should go to all others slaves/master in the mode
-                context.SendUDPRequestMessage(message);
                 // We have to queue it to this one (GUI)
                 ((StateMachineEnvironment)context.GUI).AppendEvent(GUIEvents.Acknowledge);
 
@@ -120,8 +118,6 @@ namespace GardeMex
                                                 "*",
                                                 "QueueEvent",
                                                  GUIEvents.GotoExperimentScreen);
-                // This actually should go to all others slaves/master in the mode
-                context.SendUDPRequestMessage(message);
                 // This actually should go to all others slaves/master in the mode
                 context.SendUDPRequestMessage(message);
                 // We have to queue it to this one (GUI)

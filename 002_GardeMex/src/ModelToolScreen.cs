@@ -106,7 +106,10 @@ namespace GardeMex
                     };
                     if (isTesting)
                     {
-                        records.Add(record);
+                        lock (records)
+                        {
+                            records.Add(record);
+                        }
                     }
                     string msg = string.Format("Tc:{0} Th:{1} D:{2} H:{3}", lastChuckTemp, record.HeatsinkTemp, record.DutyCycle, record.HeaterDutyCycle);
                     // BeginInvoke marshals the label update to the UI thread without waiting.
@@ -115,7 +118,7 @@ namespace GardeMex
                             valuesLabel.Text = msg;
                         }));
                 }
-                catch { valuesLabel.Text = "[Invalid temperatures]"; }
+                catch { this.BeginInvoke(new MethodInvoker(delegate { valuesLabel.Text = "[Invalid temperatures]"; })); }
             }
         }
 
@@ -137,14 +140,18 @@ namespace GardeMex
 
         /// <summary>
         /// Worker thread. It runs the steps, turns all outputs off and then writes the records to
-        /// the USB stick. An abort or any exception only clears isTesting.
+        /// the USB stick. An abort only clears isTesting; any other exception also turns the outputs
+        /// off and is reported as a major error.
         /// </summary>
         void TestThread()
         {
             MethodInvoker handler = null;
             try
             {
-                records.Clear();
+                lock (records)
+                {
+                    records.Clear();
+                }
                 if (board == null)
                 {
                     isTesting = false;
@@ -204,9 +211,12 @@ namespace GardeMex
                 using (StreamWriter sw = File.CreateText(Path.Combine(dir, string.Format("test_{0}_{1}_{2}_{3}_{4}_{5}.txt",
                     context.SoftwareConfiguration.SerialNumber, now.Day, now.Month, now.Year, now.Hour, now.Minute))))
                 {
-                    foreach (TempRecord record in records)
+                    lock (records)
                     {
-                        sw.WriteLine("{0},{1},{2},{3},{4}", record.Timestamp, record.ChuckTemp, record.HeatsinkTemp, record.DutyCycle, record.HeaterDutyCycle);
+                        foreach (TempRecord record in records)
+                        {
+                            sw.WriteLine("{0},{1},{2},{3},{4}", record.Timestamp, record.ChuckTemp, record.HeatsinkTemp, record.DutyCycle, record.HeaterDutyCycle);
+                        }
                     }
                 }
                 if (handler == null)
@@ -219,7 +229,16 @@ namespace GardeMex
                 this.BeginInvoke(handler);
             }
             catch (ThreadAbortException) { isTesting = false; }
-            catch (Exception) { isTesting = false; }
+            catch (Exception ex)
+            {
+                // The outputs are turned off and the failure is reported as a major error.
+                isTesting = false;
+                StopTest();
+                context.LastException = ex;
+                context.LastErrorTitle = "Unable to run test";
+                context.LastError = ex.ToString();
+                context.Executor.QueueEvent(TCEvents.MajorError);
+            }
         }
 
         /// <summary>
@@ -228,6 +247,9 @@ namespace GardeMex
         /// </summary>
         void StartTest()
         {
+            // A test already running keeps its worker; a second one would drive the board too.
+            if (isTesting)
+                return;
             try
             {
                 if (board != null)

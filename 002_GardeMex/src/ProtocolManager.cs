@@ -465,6 +465,8 @@ namespace GardeMex
             dupProtocol.Filename = Path.Combine(PathManager.ProtocolPath, newName + ".pcls");
             SaveProtocol(dupProtocol);
             protocols.Add(dupProtocol);
+            this.SortProtocolsByName();
+            this.wasUpdated = 3;
             return dupProtocol;
         }
 

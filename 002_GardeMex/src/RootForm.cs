@@ -350,12 +350,11 @@ namespace GardeMex
 
         public void ShowSlaveOverlay()
         {
-            // The flag turns true as soon as a show is requested, on the calling thread, but turns
-            // false only after the hide has run on the UI thread. Both overlays share this one
-            // flag, so hiding either overlay clears it.
-            isOverlayShowing = true;
+            // The flag is set and cleared on the UI thread, in the order the show and hide were
+            // asked for. Both overlays share this one flag, so hiding either overlay clears it.
             DoInvoke(delegate
             {
+                isOverlayShowing = true;
                 this.SuspendLayout();
 
                 slaveModeOverlay.ShowScreen();
@@ -381,9 +380,9 @@ namespace GardeMex
 
         public void ShowMasterOverlay()
         {
-            isOverlayShowing = true;
             DoInvoke(delegate
             {
+                isOverlayShowing = true;
                 this.SuspendLayout();
 
                 masterModeOverlay.ShowScreen();

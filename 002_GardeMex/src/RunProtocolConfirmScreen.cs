@@ -60,6 +60,8 @@ namespace GardeMex
 			{
 				startingLabel.Text = "[No protocol]";
 				protocolSummaryViewer.ClearProtocol();
+				ResumeBtn.Visible = false;
+				runButton.Text = "Run";
 			}
 		}
 		

@@ -27,14 +27,10 @@ namespace GardeMex
             if (isSwitching)
             {
                 labelRunStatus.Text = "Protocols completed";
+                // With no message in the context the label keeps the default text.
                 if (context["SlavesDoneMessage"] != null)
                 {
                     labelRunStatus.Text = (string)context["SlavesDoneMessage"];
-                }
-                else
-                {
-                    // With no message in the context the label is left blank.
-                    labelRunStatus.Text = "";
                 }
 
             }

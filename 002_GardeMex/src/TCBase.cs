@@ -61,10 +61,14 @@ namespace GardeMex
             ChuckTemps = new decimal[] { 10, 35, 60, 95 };
             ChipTemps = new decimal[] { 10, 35, 60, 95 };
             PolynomialDegree = 2;
-            CoolingAdjust = baseConfig.Calibration.CoolingAdjust;
-            HeatingAdjust = baseConfig.Calibration.HeatingAdjust;
-            CoolingRampRateDelta = baseConfig.Calibration.CoolingRampRateDelta;
-            HeatingRampRateDelta = baseConfig.Calibration.HeatingRampRateDelta;
+            // Without a calibration section the adjusts and deltas stay at 0.
+            if (baseConfig.Calibration != null)
+            {
+                CoolingAdjust = baseConfig.Calibration.CoolingAdjust;
+                HeatingAdjust = baseConfig.Calibration.HeatingAdjust;
+                CoolingRampRateDelta = baseConfig.Calibration.CoolingRampRateDelta;
+                HeatingRampRateDelta = baseConfig.Calibration.HeatingRampRateDelta;
+            }
             // One calibration entry per configured heater, carrying the same Index.
             foreach (HeaterInfo info in baseConfig.HeaterInfos)
             {
@@ -1013,7 +1017,7 @@ namespace GardeMex
                                     temperatureInstruction.EstimatedTime = 0;
                                 }
                             }
-                            previousTemperature = slice.Temperature;
+                            previousTemperature = temperatureInstruction.Temperature;
                             instructions.Enqueue(temperatureInstruction);
                             // Each slice becomes a set-temperature followed by a wait of the slice
                             // duration, both sharing one location, so the queue holds two

@@ -195,7 +195,7 @@ namespace GardeMex
 
                     // The calibration file name is built from the instrument serial in the
                     // registry, defaulting to "IFC-0001", not from the board serial.
-                    this.context.SoftwareConfiguration.SerialNumber = (string)Registry.GetValue(PathManager.RegistryRoot, "InstrumentSerialNumber", "IFC-0001");
+                    this.context.SoftwareConfiguration.SerialNumber = (string)(Registry.GetValue(PathManager.RegistryRoot, "InstrumentSerialNumber", "IFC-0001") ?? "IFC-0001");
 
                     HardwareCalibrationConfiguration calibration = null;
                     string file = PathManager.CalibrationConfigurationFile.Replace("%BOARDSERIAL%", this.context.SoftwareConfiguration.SerialNumber);
@@ -603,10 +603,14 @@ namespace GardeMex
             // ftdi_d2xx.dll must be deployed next to it.
             cdDriver.SetValue("Dll", dllPath + "\\ftdi_d2xx.dll", RegistryValueKind.String);
             cdDriver.SetValue("Prefix", "FTD", RegistryValueKind.String);
+            rootKey.Close();
+            cdDriver.Close();
 
             rootKey = Registry.LocalMachine.CreateSubKey("Drivers\\USB\\LoadClients\\1027_24577\\Default\\Default\\FTDI_D2XX");
             RegistryKey ldDriver = Registry.LocalMachine.OpenSubKey("Drivers\\USB\\LoadClients\\1027_24577\\Default\\Default\\FTDI_D2XX", true);
             ldDriver.SetValue("Dll", dllPath + "\\ftdi_d2xx.dll", RegistryValueKind.String);
+            rootKey.Close();
+            ldDriver.Close();
         }
 
         public override void OpenTTF()
@@ -692,6 +696,7 @@ namespace GardeMex
                 }
                 this.autoCalAverageCentre4 = 0;
                 this.autoCalCount = 0;
+                this.autoCalVacuumDelayCount = 0;
                 this.autoCalAverageTemp = 0;
 
                 // The context entry must be an ActiveHardwareCalibrationInfo. A missing entry or
@@ -733,12 +738,12 @@ namespace GardeMex
 
         public override void StopAutocal()
         {
-            this.stopTimer = true;
-            this.StopAutoCalTimer();
-            // The empty lock blocks until any tick in progress releases timerLock. When this
-            // returns, no adjustment step is running, and stopTimer keeps it from restarting.
+            // The lock waits until any tick in progress releases timerLock. When this returns, no
+            // adjustment step is running, and stopTimer keeps it from restarting.
             lock(timerLock)
             {                
+                this.stopTimer = true;
+                this.StopAutoCalTimer();
             }
         }
 
@@ -764,13 +769,17 @@ namespace GardeMex
                 }
             }
             // Errors reported from inside DoAdjustHeater set Idle but still restart the timer.
-            // Idle ticks then do nothing until StopAutocal is called.
-            if (!stopTimer)
-                StartAutoCalTimer();
-            else
+            // Idle ticks then do nothing until StopAutocal is called. The restart is decided under
+            // the lock, so a StopAutocal in between is seen.
+            lock (timerLock)
             {
-                this.CloseTTF();
-                return;
+                if (!stopTimer)
+                    StartAutoCalTimer();
+                else
+                {
+                    this.CloseTTF();
+                    return;
+                }
             }
         }
 

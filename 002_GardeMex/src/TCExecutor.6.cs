@@ -1081,12 +1081,12 @@ namespace GardeMex {
                                 if (numLoaded >= numSlaves) {
                                     // If any two ten-character barcodes disagree in their first
                                     // three characters, the load is refused even though every unit
-                                    // reports Loaded. Every slave and the master are then listed
-                                    // as in error, and the description is a fixed sentence rather
+                                    // reports Loaded. Every locked slave and the master are then
+                                    // listed as in error, and the description is a fixed sentence rather
                                     // than BuildSlavesError.
                                     if (chipsIncompatible && chipGroupZero != null) {
                                         foreach (SlaveTC slave in context.groupMaster.Slaves) {
-                                            if (!errorList.Contains(slave)) {
+                                            if (slave.RequestLock && !errorList.Contains(slave)) {
                                                 errorList.Add(slave);
                                             }
                                         }
@@ -1283,12 +1283,13 @@ namespace GardeMex {
                                     }
                                 }
 
-                                if (CurrentSlaveStatus == SlaveStatus.Unloaded) {
+                                // The master counts only when it was among the failed units.
+                                if (includesMaster && CurrentSlaveStatus == SlaveStatus.Unloaded) {
                                     numUnloaded++;
                                     numDone++;
-                                } else if(
+                                } else if(includesMaster && (
                                     CurrentSlaveStatus == SlaveStatus.UnloadError ||
-                                    CurrentSlaveStatus == SlaveStatus.MajorError) {
+                                    CurrentSlaveStatus == SlaveStatus.MajorError)) {
                                         numDone++;
                                         masterInErrorList = true;
                                 }
@@ -1387,17 +1388,32 @@ namespace GardeMex {
                                     }
                                 }
 
-                                if (CurrentSlaveStatus == SlaveStatus.Loaded) {
+                                // The master counts only when it was among the failed units.
+                                if (includesMaster && CurrentSlaveStatus == SlaveStatus.Loaded) {
                                     numLoaded++;
                                     numDone++;
-                                } else if (
+                                } else if (includesMaster && (
                                     CurrentSlaveStatus == SlaveStatus.LoadError ||
-                                    CurrentSlaveStatus == SlaveStatus.MajorError) {
+                                    CurrentSlaveStatus == SlaveStatus.MajorError)) {
                                         numDone++;
                                         masterInErrorList = true;
                                 }
 
                                 if (numLoaded >= numSlaves) {
+                                    // As on the first check, chips that are not compatible refuse
+                                    // the load, and every locked slave and the master are listed.
+                                    if (AreLoadedChipsIncompatible()) {
+                                        foreach (SlaveTC slave in context.groupMaster.Slaves) {
+                                            if (slave.RequestLock && !errorList.Contains(slave)) {
+                                                errorList.Add(slave);
+                                            }
+                                        }
+                                        context["SlavesErrorList"] = errorList;
+                                        context["SlavesErrorListIncludesMaster"] = true;
+                                        context["SlavesErrorDescription"] = "The loaded chips are not compatible with each other";
+                                        guiEnv.AppendEvent(MasterGUIEvents.SlavesLoadError);
+                                        return;
+                                    }
                                     // This clears the stored error list and master flag once every
                                     // previously failed unit reports Loaded.
                                     context["SlavesErrorList"] = null;

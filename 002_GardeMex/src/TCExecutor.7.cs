@@ -53,6 +53,33 @@ namespace GardeMex
         }
 
         /// <summary>
+        /// True when two ten-character barcodes of the master and the locked slaves differ in their
+        /// first three characters; other barcodes take no part.
+        /// </summary>
+        bool AreLoadedChipsIncompatible()
+        {
+            List<string> barcodes = new List<string>();
+            barcodes.Add(context.CurrentBarcode);
+            foreach (SlaveTC slave in context.groupMaster.Slaves)
+            {
+                if (slave.RequestLock)
+                    barcodes.Add(slave.ChipBarcode);
+            }
+            string chipGroupZero = null;
+            foreach (string barcode in barcodes)
+            {
+                if (barcode != null && barcode.Length == 10)
+                {
+                    if (chipGroupZero == null)
+                        chipGroupZero = barcode.Substring(0, 3);
+                    else if (chipGroupZero != barcode.Substring(0, 3))
+                        return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// A slave command only raises its event when the GUI state machine is on the screen that
         /// command expects. In any other state, or for an unrecognised command string, the call
         /// does nothing.

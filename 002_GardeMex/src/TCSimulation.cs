@@ -190,6 +190,7 @@ namespace GardeMex
                 context.LastErrorTitle = "Unable to resume";
                 Logger.Log.AppendError("Unable to resume: " + ex.Message);
                 AppendEvent(TCEvents.MajorError);
+                return;
             }
             AppendEvent(TCEvents.TCResumed);
         }

@@ -269,11 +269,11 @@ namespace GardeMex{
                     }
                 }
                 if (isMask) {
-                    for (int i = 0; i < 4; i++) {
-                        if (values[i] != 255 && values[i] != 0) {
-                            errorString ="The subnet mask fields must be 0 or 255";
-                            return false;
-                        }
+                    // The mask's bits are ones followed by zeros, e.g. 255.255.240.0.
+                    uint inverted = ~(uint)(values[0] << 24 | values[1] << 16 | values[2] << 8 | values[3]);
+                    if ((inverted & (inverted + 1)) != 0) {
+                        errorString ="The subnet mask must be ones followed by zeros";
+                        return false;
                     }
                 }
                 try {

@@ -220,7 +220,7 @@ namespace GardeMex
                     // thread, not the thread that raised MessageReceived.
                     this.BeginInvoke(new MethodInvoker(delegate { valuesLabel.Text = msg; }));
                 } catch {
-                    valuesLabel.Text = "[Invalid temperatures]";
+                    this.BeginInvoke(new MethodInvoker(delegate { valuesLabel.Text = "[Invalid temperatures]"; }));
                 }
             }
         }

@@ -259,14 +259,18 @@ namespace FirmwareInterface
             FT_STATUS ftstatus = FT_STATUS.FT_OTHER_ERROR;
             UInt32 uiDevCount;
             // Receives the description for one index at a time. The same array is reused on every
-            // pass of the loop.
+            // pass of the loop, cleared first so a shorter description keeps no bytes of a longer.
             byte[] pcBuffer = new byte[64];
             void* pUiDevCount = &uiDevCount;
             ftstatus = FT_ListDevices(pUiDevCount, null, FT_LIST_NUMBER_ONLY);
             if (ftstatus == FT_STATUS.FT_OK)
             {
+                // With no device connected there is nothing to find.
+                if (uiDevCount == 0)
+                    ftstatus = FT_STATUS.FT_DEVICE_NOT_FOUND;
                 for (int i = 0; i < uiDevCount; i++)
                 {
+                    Array.Clear(pcBuffer, 0, pcBuffer.Length);
                     // Pins the array so the collector cannot move it while the DLL writes the
                     // description into it.
                     fixed (void* pcBufferLocation = pcBuffer)

@@ -109,9 +109,9 @@ namespace FirmwareInterface
                                         i += b.AppendData(address + binaryBaseAddress + i, data, i, (length / 2) - i);
                                     }
                                     result.StartAddress = Math.Min(result.StartAddress, address + binaryBaseAddress);
-                                    // Adds length in bytes while addresses advance in words, so
-                                    // EndAddress mixes units.
-                                    result.EndAddress = Math.Max(result.EndAddress, address + binaryBaseAddress + length);
+                                    // Addresses advance in words, so the record's end is its
+                                    // address plus its word count.
+                                    result.EndAddress = Math.Max(result.EndAddress, address + binaryBaseAddress + length / 2);
                                     break;
                                 case 1: // EOF
                                     EOF = true;

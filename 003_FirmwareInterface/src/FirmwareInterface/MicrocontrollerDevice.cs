@@ -711,8 +711,8 @@ namespace FirmwareInterface
     #endregion
 
     /// <summary>
-    /// Description keeps the text; only the second constructor also passes it to the base
-    /// Exception, so Message differs between the two.
+    /// Description keeps the text, which both constructors also pass to the base Exception as its
+    /// Message.
     /// </summary>
     public class MicrocontrollerDeviceException : Exception
     {
@@ -724,7 +724,7 @@ namespace FirmwareInterface
             private set { description = value; }
         }
 
-        public MicrocontrollerDeviceException(string description)
+        public MicrocontrollerDeviceException(string description) : base(description)
         {
             Description = description;
         }

@@ -22,7 +22,7 @@ namespace FirmwareInterface
         private string portNumber;
         private char[] messageBuffer;
         private char[] receiveBuffer;
-        private int currentMessageBufferIndex;
+        private int currentMessageBufferIndex = -1;
         private Thread transmitThread;
         private Thread receiveThread;
         private OpenNETCF.Threading.EventWaitHandle abortEvent;
@@ -60,8 +60,8 @@ namespace FirmwareInterface
             serialPort.WriteTimeout = 2000;   // ms
 
             // Both buffers are larger than maxMessageLength; the overflow check keeps
-            // messageBuffer writes below 256, while receiveBuffer must hold whatever BytesToRead
-            // reports in one event.
+            // messageBuffer writes below 256, while a read takes at most receiveBuffer's length and
+            // leaves the rest for the next event.
             messageBuffer = new char[4096];
             receiveBuffer = new char[4096];
             abortEvent = new OpenNETCF.Threading.EventWaitHandle(false, OpenNETCF.Threading.EventResetMode.AutoReset);
@@ -165,7 +165,7 @@ namespace FirmwareInterface
 
             // Reads only what is already buffered, so a message may arrive across several calls;
             // currentMessageBufferIndex carries the partial state between them.
-            amountBytesRead = serialPort.Read(receiveBuffer, 0, serialPort.BytesToRead);
+            amountBytesRead = serialPort.Read(receiveBuffer, 0, Math.Min(serialPort.BytesToRead, receiveBuffer.Length));
             for (bufferIndex = 0; bufferIndex < amountBytesRead; bufferIndex++)
             {
                 // Liest ein Zeichen und prüft es auf Gültigkeit und einige Sonderzeichen.

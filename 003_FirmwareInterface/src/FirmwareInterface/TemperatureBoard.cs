@@ -52,7 +52,7 @@ namespace FirmwareInterface
             get { return device; }
         }
 
-        public TemperatureBoard() : this(128000, "TABOARD") { }
+        public TemperatureBoard() : this(128000, "Pelmemex TABOARD") { }
 
         public enum UniformityCompensationType { None = 0, Coefficients = 1 }
         public enum SensorType { Thermistor = 0, RTD = 1 }
@@ -103,14 +103,14 @@ namespace FirmwareInterface
             FTDI.FT_STATUS ftStatus = FTDI.FT_STATUS.FT_OK;
 
             device = new FTDI();
-            ftStatus = device.FindTTFDevice("Pelmemex TABOARD");
+            ftStatus = device.FindTTFDevice(descriptionFilter);
 
             if (ftStatus != FTDI.FT_STATUS.FT_OK) throw new Exception("Failed to find device");
 
             // Opening is retried up to 10 times with no delay; the last status decides success.
             for (int i = 0; i < 10; i++)
             {
-                ftStatus = device.OpenByDescription("Pelmemex TABOARD");
+                ftStatus = device.OpenByDescription(descriptionFilter);
                 if (ftStatus == FTDI.FT_STATUS.FT_OK) break;
             }
             if (ftStatus != FTDI.FT_STATUS.FT_OK) throw new Exception("Failed to open device.");
@@ -1120,7 +1120,8 @@ namespace FirmwareInterface
                                                     startFrameFound = false;
                                                     if (mb == 0x43)
                                                     {
-                                                        if (av != null)
+                                                        // The point is kept for ReadTemperatures
+                                                        // whether or not anyone subscribed.
                                                         {
                                                             // raise event
                                                             var evt = new TemperaturePoint();
@@ -1155,7 +1156,8 @@ namespace FirmwareInterface
                                                             }
                                                             ApplyConfiguration(evt);
 
-                                                            av(this, evt);
+                                                            if (av != null)
+                                                                av(this, evt);
                                                         }
                                                     }
                                                 }
