@@ -27,10 +27,14 @@ namespace GardeMex
             if (isSwitching)
             {
                 labelRunStatus.Text = "Protocols completed";
-                // With no message in the context the label keeps the default text.
                 if (context["SlavesDoneMessage"] != null)
                 {
                     labelRunStatus.Text = (string)context["SlavesDoneMessage"];
+                }
+                else
+                {
+                    // With no message in the context the label keeps the completion notice.
+                    labelRunStatus.Text = "Protocols completed";
                 }
 
             }
