@@ -235,7 +235,7 @@ namespace TCUpdater
 			// Firmware programming starts at 20 percent and scales the programmer's Progress into
 			// the remaining 80 points, e.g. a Progress of 50 gives 20 + 40 = 60; the steps before
 			// it only report 0, 3, 8 and 10.
-			SetOperationProgress(20+(int)(0.8*(float)serial.Progress));
+			SetOperationProgress(20+(int)(0.8*serial.Progress));
 		}
 
 		public static uint CTL_CODE(uint DeviceType, uint Function, uint Method, uint Access)
@@ -251,12 +251,11 @@ namespace TCUpdater
 		/// </summary>
 		public static void Reboot()
 		{
-			int Rebooted = 0;
-			uint IOCTL_TEST = CTL_CODE(FILE_DEVICE_HAL, 15, METHOD_BUFFERED, FILE_ANY_ACCESS);
+			int bytesReturned = 0;
+			uint IOCTL_HAL_REBOOT = CTL_CODE(FILE_DEVICE_HAL, 15, METHOD_BUFFERED, FILE_ANY_ACCESS);
 			// No buffers are passed; if the call succeeds the device restarts, so the failure
 			// message is the only visible outcome.
-			bool Result = KernelIoControl((int)IOCTL_TEST, IntPtr.Zero, 0, null, 0, ref Rebooted);
-			if (!Result)
+			if (!KernelIoControl((int)IOCTL_HAL_REBOOT, IntPtr.Zero, 0, null, 0, ref bytesReturned))
 				Console.WriteLine("Unable to reboot");
 		}
 
