@@ -196,7 +196,7 @@ namespace GardeMex
                 if (board != null)
                 {
                     board.SetTECDutyCycle(0M, true, -1);
-                    board.SetTempControllerMode(FirmwareInterface.TempControllerMode.NONE);
+                    board.SetTempControllerMode(FirmwareInterface.TempControllerMode.Off);
                     board.SetTECDutyCycle(0M, true, -1);
                     board.SetHeaterRingDutyCycle(0M);
                     board.SetPower(false);
@@ -220,7 +220,7 @@ namespace GardeMex
                 {
                     board.SetTempControllerDisplayMode(0, 8);
                     board.SetPower(true);
-                    board.SetTempControllerMode(FirmwareInterface.TempControllerMode.SET_TEC_1);
+                    board.SetTempControllerMode(FirmwareInterface.TempControllerMode.Burn);
                     board.SetHeaterRingDutyCycle(0.125M);
                 }
                 this.startDate = System.DateTime.Now;

@@ -46,7 +46,7 @@ namespace GardeMex
 
             // On entry the heater and TEC start at zero, so no current flows until a channel is
             // chosen.
-            board.SetTempControllerMode(TempControllerMode.External);
+            board.SetTempControllerMode(TempControllerMode.Off);
             board.SetHeaterRingDutyCycle(0M);
             board.SetTECDutyCycle(0M, true, -1);
 

@@ -407,7 +407,7 @@ namespace GardeMex
             try
             {
                 this.board.SetLidFanControl(false);
-                this.board.SetTempControllerMode(TempControllerMode.Watchdog);
+                this.board.SetTempControllerMode(TempControllerMode.FanOnly);
                 this.board.SetPower(false);
                 this.board.SetFanDutyCycle(0, 0.0m);
                 SwitchVacuum(false);
@@ -569,7 +569,7 @@ namespace GardeMex
                 this.board.SetTargetTemp(25.0m);
                 this.SetRampRateInternal(3.0m);
                 this.board.SetPower(true);
-                this.board.SetTempControllerMode(TempControllerMode.Regulate);
+                this.board.SetTempControllerMode(TempControllerMode.Full);
                 System.Threading.Thread.Sleep(1000);
 
                 // Unload uses this to add run time, so it is set only after a fully successful

@@ -83,44 +83,44 @@ namespace GardeMex
             vacuumGroup = new FluidRadioGroup();
             VaccumOffRadioButton.Group = vacuumGroup;
             VaccumOnRadioButton.Group = vacuumGroup;
-            VaccumOffRadioButton.Value = VacuumStates.FORCE_OFF;
-            VaccumOnRadioButton.Value = VacuumStates.FORCE_ON;
+            VaccumOffRadioButton.Value = VacuumStates.Off;
+            VaccumOnRadioButton.Value = VacuumStates.On;
 
             displayGroup = new FluidRadioGroup();
             nothingRadioButton.Group = displayGroup;
             directRadioButton.Group = displayGroup;
             simulatedRadioButton.Group = displayGroup;
-            nothingRadioButton.Value = TempControllerDisplayMode.NONE;
-            directRadioButton.Value = TempControllerDisplayMode.DIRECT_TEMPERATURES;
-            simulatedRadioButton.Value = TempControllerDisplayMode.SIMULATED;
+            nothingRadioButton.Value = TempControllerDisplayMode.Nothing;
+            directRadioButton.Value = TempControllerDisplayMode.Direct;
+            simulatedRadioButton.Value = TempControllerDisplayMode.Simulated;
 
             // Power, heater and compensation all carry TempControllerPowerStates values, but each
             // has its own group, so a choice in one does not clear the others.
             powerGroup = new FluidRadioGroup();
             powerOnRadioButton.Group = powerGroup;
             powerOffRadioButton.Group = powerGroup;
-            powerOnRadioButton.Value = TempControllerPowerStates.ON;
-            powerOffRadioButton.Value = TempControllerPowerStates.OFF;
+            powerOnRadioButton.Value = TempControllerPowerStates.On;
+            powerOffRadioButton.Value = TempControllerPowerStates.Off;
 
             modeGroup = new FluidRadioGroup();
             offRadioButton.Group = modeGroup;
-            offRadioButton.Value = TempControllerMode.OFF;
+            offRadioButton.Value = TempControllerMode.Off;
             fanOnlyRadioButton.Group = modeGroup;
-            fanOnlyRadioButton.Value = TempControllerMode.FAN_ONLY;
+            fanOnlyRadioButton.Value = TempControllerMode.FanOnly;
             fullRadioButton.Group = modeGroup;
-            fullRadioButton.Value = TempControllerMode.FULL;
+            fullRadioButton.Value = TempControllerMode.Full;
 
             heaterGroup = new FluidRadioGroup();
             heaterOffRadioButton.Group = heaterGroup;
-            heaterOffRadioButton.Value = TempControllerPowerStates.OFF;
+            heaterOffRadioButton.Value = TempControllerPowerStates.Off;
             heaterOnRadioButton.Group = heaterGroup;
-            heaterOnRadioButton.Value = TempControllerPowerStates.ON;
+            heaterOnRadioButton.Value = TempControllerPowerStates.On;
 
             compGroup = new FluidRadioGroup();
             compOffRadioButton.Group = compGroup;
-            compOffRadioButton.Value = TempControllerPowerStates.OFF;
+            compOffRadioButton.Value = TempControllerPowerStates.Off;
             compOnRadioButton.Group = compGroup;
-            compOnRadioButton.Value = TempControllerPowerStates.ON;
+            compOnRadioButton.Value = TempControllerPowerStates.On;
 
             tempUnit = UnitHelper.ToString(SIUnits.DEGREES_CELCIUS, SIPrefixes.NONE);
 		}
@@ -151,15 +151,15 @@ namespace GardeMex
 
             // The screen does not read the hardware state back, so the groups are reset on each
             // show. Only the mode group is put on OFF; the others are set to UNKNOWN.
-            powerGroup.Value = TempControllerPowerStates.UNKNOWN;
-            displayGroup.Value = TempControllerDisplayMode.NONE;
+            powerGroup.Value = TempControllerPowerStates.Unknown;
+            displayGroup.Value = TempControllerDisplayMode.Nothing;
             // Kept in step with displayGroup so incoming "rtd" messages are not formatted until a
             // display mode is chosen again.
-            currentDisplayMode = TempControllerDisplayMode.NONE;
-            vacuumGroup.Value = VacuumStates.UNKOWN;
-            modeGroup.Value = TempControllerMode.OFF;
-            compGroup.Value = TempControllerPowerStates.UNKNOWN;
-            heaterGroup.Value = TempControllerPowerStates.UNKNOWN;
+            currentDisplayMode = TempControllerDisplayMode.Nothing;
+            vacuumGroup.Value = VacuumStates.Unknown;
+            modeGroup.Value = TempControllerMode.Off;
+            compGroup.Value = TempControllerPowerStates.Unknown;
+            heaterGroup.Value = TempControllerPowerStates.Unknown;
 
             rampRateLabel.Text = String.Format("{0} C/s", context.QUAROTO.GetLastRampRate());
         }
@@ -203,13 +203,13 @@ namespace GardeMex
 					string msg = null;
 					// currentDisplayMode is written by the UI click handlers and read here when
 					// the message arrives. In NONE mode msg stays null.
-					if (currentDisplayMode == TempControllerDisplayMode.DIRECT_TEMPERATURES) {
+					if (currentDisplayMode == TempControllerDisplayMode.Direct) {
 						msg = String.Format("Tc:{0} Th:{1} D:{2} H:{3}", 
 							(e.Message.Parameters[1] as DecimalParameter).Value, 
 							(e.Message.Parameters[2] as DecimalParameter).Value,
 							(e.Message.Parameters[3] as DecimalParameter).Value,
 							(e.Message.Parameters[4] as DecimalParameter).Value);
-					} else if (currentDisplayMode == TempControllerDisplayMode.SIMULATED) {
+					} else if (currentDisplayMode == TempControllerDisplayMode.Simulated) {
                         msg = String.Format("Tc:{0} Tw:{1} Tj:{2} wd:{3}",
                             (e.Message.Parameters[1] as DecimalParameter).Value,
                             (e.Message.Parameters[2] as DecimalParameter).Value,
@@ -237,7 +237,7 @@ namespace GardeMex
                     ctc.Board.SetPower(false);
                     // Same arguments as the "Nothing" display button.
                     ctc.Board.SetTempControllerDisplayMode(-1, 8);
-                    currentDisplayMode = TempControllerDisplayMode.NONE;
+                    currentDisplayMode = TempControllerDisplayMode.Nothing;
                 }
                 // Not guarded by ctc, so the vacuum is switched off for any QUAROTO type.
                 context.QUAROTO.SwitchVacuum(false);
@@ -314,7 +314,7 @@ namespace GardeMex
                 // Reached only if the board call did not throw. On failure the previous display
                 // mode stays in effect for message formatting. When ctc is null, the mode still
                 // changes.
-                currentDisplayMode = TempControllerDisplayMode.NONE;
+                currentDisplayMode = TempControllerDisplayMode.Nothing;
             } catch (Exception ex) {
                 context.LastException = ex;
 				context.LastErrorTitle = "Unable to set display mode";
@@ -329,7 +329,7 @@ namespace GardeMex
                 if (ctc != null) {
                     ctc.Board.SetTempControllerDisplayMode(0, 8);
                 }
-                currentDisplayMode = TempControllerDisplayMode.DIRECT_TEMPERATURES;
+                currentDisplayMode = TempControllerDisplayMode.Direct;
             } catch (Exception ex) {
                 context.LastException = ex;
 				context.LastErrorTitle = "Unable to set display mode";
@@ -344,7 +344,7 @@ namespace GardeMex
                 if (ctc != null) {
                     ctc.Board.SetTempControllerDisplayMode(2, 8);
                 }
-                currentDisplayMode = TempControllerDisplayMode.SIMULATED;
+                currentDisplayMode = TempControllerDisplayMode.Simulated;
             } catch (Exception ex) {
                 context.LastException = ex;
 				context.LastErrorTitle = "Unable to set display mode";
@@ -390,7 +390,7 @@ namespace GardeMex
         {
             try {
                 if (ctc != null) {
-                    ctc.Board.SetTempControllerMode(TempControllerMode.OFF);
+                    ctc.Board.SetTempControllerMode(TempControllerMode.Off);
                 }
             } catch (Exception ex) {
                 context.LastException = ex;
@@ -404,7 +404,7 @@ namespace GardeMex
         {
             try {
                 if (ctc != null) {
-                    ctc.Board.SetTempControllerMode(TempControllerMode.FAN_ONLY);
+                    ctc.Board.SetTempControllerMode(TempControllerMode.FanOnly);
                 }
             } catch (Exception ex) {
                 context.LastException = ex;
@@ -418,7 +418,7 @@ namespace GardeMex
         {
             try {
                 if (ctc != null) {
-                    ctc.Board.SetTempControllerMode(TempControllerMode.FULL);
+                    ctc.Board.SetTempControllerMode(TempControllerMode.Full);
                 }
             } catch (Exception ex) {
                 context.LastException = ex;
