@@ -205,7 +205,7 @@ namespace FirmwareInterface
             // only 0x10 counts as success.
             readByte = ReadByte();
 			lastResponseCode = ReadByte();
-            if (readByte == 0x10)
+            if (readByte == (byte)BootCommandResponse.Success)
             {
                 return BootCommandResponse.Success;
             }
@@ -222,7 +222,7 @@ namespace FirmwareInterface
         {
             WriteByte(c);
             byte readByte = ReadByte();
-            if (readByte != 0xFF)
+            if (readByte != (byte)BootCommandResponse.Continue)
                 throw new UnexceptedResponseException(); 
         }
 
@@ -329,7 +329,7 @@ namespace FirmwareInterface
                     VerifiedWriteByte((byte)((data[i] >> 8) & 0xFF));
                     VerifiedWriteByte((byte)(data[i] & 0xFF));
                 }
-                uint address = (uint)0;
+                uint address = 0;
                 VerifiedWriteByte((byte)((address >> 24) & 0xFF));
                 VerifiedWriteByte((byte)((address >> 16) & 0xFF));
                 VerifiedWriteByte((byte)((address >> 8) & 0xFF));

@@ -426,7 +426,7 @@ namespace FirmwareInterface
             {
                 fixed (void* pDataBuffer = dataBuffer)
                 {
-                    ftStatus = FT_Write(m_hPort, pDataBuffer, (UInt32)numBytesToWrite, ref numBytesWritten);
+                    ftStatus = FT_Write(m_hPort, pDataBuffer, numBytesToWrite, ref numBytesWritten);
                 }
             }
             return ftStatus;

@@ -398,8 +398,8 @@ namespace FirmwareInterface
         /// </summary>
         private void GetCorrectedRampRates(decimal rampRate, out decimal corr_heat_ramprate,out decimal corr_cool_ramprate)
         {
-            corr_heat_ramprate = rampRate+heat_ramprate_delta*rampRate/(decimal)5.5;
-            corr_cool_ramprate = rampRate+cool_ramprate_delta*rampRate/(decimal)5.5;
+            corr_heat_ramprate = rampRate+heat_ramprate_delta*rampRate/5.5M;
+            corr_cool_ramprate = rampRate+cool_ramprate_delta*rampRate/5.5M;
 
         }
 

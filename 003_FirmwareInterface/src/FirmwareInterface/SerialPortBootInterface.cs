@@ -120,8 +120,7 @@ namespace FirmwareInterface
         {
 
             // Throws TimeoutException after ReadTimeout; AutoBaudLock depends on catching it.
-            byte result = (byte)serialPort.ReadByte();
-            return result;
+            return (byte)serialPort.ReadByte();
         }
 
         public override bool HasReceivedBytes()

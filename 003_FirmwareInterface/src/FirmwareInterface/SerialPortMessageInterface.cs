@@ -19,7 +19,7 @@ namespace FirmwareInterface
         private static int maxMessageLength = 256;
         private int speed;
         private SerialPort serialPort;
-        private string portNumber;
+        private string portName;
         private char[] messageBuffer;
         private char[] receiveBuffer;
         private int currentMessageBufferIndex = -1;
@@ -49,12 +49,12 @@ namespace FirmwareInterface
         /// <summary>
         /// Konstruktor.
         /// </summary>
-        /// <param name="portNumber">Der Port-Name, z. B. COM1.</param>
+        /// <param name="portName">Der Port-Name, z. B. COM1.</param>
         /// <param name="speed">Die Baudrate, z. B. 115200.</param>
-        public SerialPortMessageInterface(string portNumber, int speed)
+        public SerialPortMessageInterface(string portName, int speed)
         {
-            this.portNumber = portNumber;
-            serialPort = new SerialPort(portNumber, speed, Parity.None, 8, StopBits.One);
+            this.portName = portName;
+            serialPort = new SerialPort(portName, speed, Parity.None, 8, StopBits.One);
             // A Read that finds no data gives up after 500 ms.
             serialPort.ReadTimeout = 500;     // ms
             serialPort.WriteTimeout = 2000;   // ms
@@ -215,9 +215,9 @@ namespace FirmwareInterface
                         // Nachricht zu lang. Nachricht für die fehlerhafte Nachricht senden.
                         currentMessageBufferIndex = -1;
                         // The partial message is dropped and answered with a rejection carrying
-                        // code 11; the rest of this message's characters are then ignored until
-                        // the next start character.
-                        Queue(new Message(MessageTypes.Nack, Message.TryParseID(messageBuffer), new IntParameter(11)));
+                        // the code TooLong; the rest of this message's characters are then ignored
+                        // until the next start character.
+                        Queue(new Message(MessageTypes.Nack, Message.TryParseID(messageBuffer), new IntParameter((int)MessageErrorCodes.TooLong)));
                     }
                     else
                     {

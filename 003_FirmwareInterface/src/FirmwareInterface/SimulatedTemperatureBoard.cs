@@ -236,8 +236,8 @@ namespace FirmwareInterface
         /// </summary>
         public double GetLogThermistorValue(double rawValue, double reference)
         {
-            double ifGraphMathLibIsSlowGetRidOfThis = reference * rawValue / 268435456;
-            return Math.Log(ifGraphMathLibIsSlowGetRidOfThis);
+            double resistance = reference * rawValue / 268435456;
+            return Math.Log(resistance);
         }
         /// <param name="rawValue">value from the board</param>
         /// <param name="parallelResistor">resistor in parallel with the thermistor</param>
@@ -254,9 +254,8 @@ namespace FirmwareInterface
 
             // Takes out the parallel resistor, r = v*p/(p - v). For example, v = 50 and p = 100
             // give 100.
-            double ifGraphMathLibIsSlowGetRidOfThis = value * parallelResistor / (parallelResistor - value);
-            ifGraphMathLibIsSlowGetRidOfThis = Math.Log(ifGraphMathLibIsSlowGetRidOfThis);
-            return ifGraphMathLibIsSlowGetRidOfThis;
+            double resistance = value * parallelResistor / (parallelResistor - value);
+            return Math.Log(resistance);
         }
     }
 

@@ -117,9 +117,9 @@ namespace FirmwareInterface
             // The speed field set by the constructor is not used here; the rate is always 128000.
             ftStatus = device.SetBaudRate(128000);
             if (ftStatus != FTDI.FT_STATUS.FT_OK) throw new Exception("Failed to set baud rate");
-            ftStatus = device.SetDataCharacteristics(8, 0, 0);
+            ftStatus = device.SetDataCharacteristics(FTDI.FT_BITS_8, FTDI.FT_STOP_BITS_1, FTDI.FT_PARITY_NONE);
             if (ftStatus != FTDI.FT_STATUS.FT_OK) throw new Exception("Failed to set data characteristics");
-            ftStatus = device.SetFlowControl(0, 0, 0);
+            ftStatus = device.SetFlowControl(FTDI.FT_FLOW_NONE, 0, 0);
             if (ftStatus != FTDI.FT_STATUS.FT_OK) throw new Exception("Failed to set flow control");
             ftStatus = device.SetTimeouts(500, 500);
             if (ftStatus != FTDI.FT_STATUS.FT_OK) throw new Exception("Failed to set timeouts");
@@ -129,9 +129,9 @@ namespace FirmwareInterface
             if (ftStatus != FTDI.FT_STATUS.FT_OK) throw new Exception("Failed to set transfer size");
 
             rxCharEvent.Reset();
-            device.SetEventNotification(1, rxCharEvent);
+            device.SetEventNotification(FTDI.FT_EVENT_RXCHAR, rxCharEvent);
             device.SetLatency(1);
-            device.Purge(3);
+            device.Purge(FTDI.FT_PURGE_RX | FTDI.FT_PURGE_TX);
 
             abortEvent.Reset();
             doAbort = false;
@@ -186,7 +186,7 @@ namespace FirmwareInterface
                 // Lets the board stop streaming before purging, so leftover frame bytes do not
                 // corrupt the next EEPROM reply.
                 Thread.Sleep(500);
-                device.Purge(3);
+                device.Purge(FTDI.FT_PURGE_RX | FTDI.FT_PURGE_TX);
                 Thread.Sleep(100);
             }
             if (state == false)
@@ -551,7 +551,7 @@ namespace FirmwareInterface
                 {
                     for (int index = 0; index < conf.SensorCount; index++)
                     {
-                        TemperatureBoardUniCoefficientsRecord unicoff = new TemperatureBoardUniCoefficientsRecord(); ;
+                        TemperatureBoardUniCoefficientsRecord unicoff = new TemperatureBoardUniCoefficientsRecord();
                         double[] coefficients;
                         LoadUniformityCoefficientsPerSensorIndex(index, conf.Calibrations.Count, out coefficients);
                         unicoff.Coefficients = coefficients;
@@ -733,7 +733,7 @@ namespace FirmwareInterface
                 val |= s[i * 8 + 7];
 
                 // Stored integer divided by 10^exponent; e.g. 12345 with exponent 4 gives 1.2345.
-                coefficients[i] = ((Int64)val) / Math.Pow(10, exposants[i]);
+                coefficients[i] = val / Math.Pow(10, exposants[i]);
             }
         }
 
@@ -747,11 +747,11 @@ namespace FirmwareInterface
             short[] exposants = new short[2];
             int addressOffset;
 
-            if (savedDataType == 0)
+            if (savedDataType == (int)SavedDataType.CalDataTable)
             {
                 ReadEEPROM(nbCalPoints * 96 + noOfSns * 32 + (table * noOfSns * 32) + (sensorIndex * 32) + 64, s, 0, 32);
             }
-            else if (savedDataType == 1)
+            else if (savedDataType == (int)SavedDataType.Coefficients)
             {
                 ReadEEPROM(2 * noOfSns * 64 + (table * noOfSns * 32) + (sensorIndex * 32) + 64, s, 0, 32);
             }
@@ -783,7 +783,7 @@ namespace FirmwareInterface
                 val |= s[0 + addressOffset + i * 8 + 6];
                 val <<= 8;
                 val |= s[0 + addressOffset + i * 8 + 7];
-                saCompCoefficients[i] = ((Int64)val) / Math.Pow(10, exposants[i]);
+                saCompCoefficients[i] = val / Math.Pow(10, exposants[i]);
             }
         }
 
@@ -821,7 +821,7 @@ namespace FirmwareInterface
                 val <<= 8;
                 val |= s[0 + addressOffset + i * 8 + 7];
 
-                uniformityCoefficients[i] = ((Int64)val) / Math.Pow(10, exposants[i]);
+                uniformityCoefficients[i] = val / Math.Pow(10, exposants[i]);
             }
         }
 
@@ -1042,7 +1042,7 @@ namespace FirmwareInterface
                                 // Requests all cBytes each pass even after a partial read; only
                                 // the first read bytes of receiveBuffer are processed.
                                 device.Read(receiveBuffer, cBytes, ref read);
-                                totalRead += (uint)read;
+                                totalRead += read;
                             
                                 // While suspend is set, incoming bytes are still drained from the
                                 // device but ignored.

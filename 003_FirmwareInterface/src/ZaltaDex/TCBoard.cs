@@ -155,8 +155,8 @@ namespace ZaltaDex
             {
                 throw new MicrocontrollerDeviceException("No ramp rate adjustment in the EEPROM", null);
             }
-            heating = ((decimal)heatingWord - 1000M) / 1000M;
-            cooling = ((decimal)coolingWord - 1000M) / 1000M;
+            heating = (heatingWord - 1000M) / 1000M;
+            cooling = (coolingWord - 1000M) / 1000M;
             SetRampRateDelta(heating, cooling);
         }
 
