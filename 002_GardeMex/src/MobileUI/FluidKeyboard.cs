@@ -49,8 +49,7 @@ namespace MobileUI
             Location = new Point(0, 75);
             Size = new Size(640, 405);
 
-            Font bold = new Font("Arial", 12F, FontStyle.Bold);
-            AddLabel(messageLabel, new Rectangle(6, 2, 628, 44), bold, Color.Transparent);
+            AddLabel(messageLabel, new Rectangle(6, 2, 628, 44), new Font("Arial", 12F, FontStyle.Bold), Color.Transparent);
             AddLabel(textLabel, new Rectangle(6, 48, 628, 40), new Font("Arial", 16F, FontStyle.Bold), Color.White);
             AddLabel(errorLabel, new Rectangle(6, 90, 628, 24), new Font("Arial", 10F, FontStyle.Bold), Color.Transparent);
             textLabel.VerticalAlignment = StringAlignment.Center;
