@@ -55,8 +55,8 @@ namespace MobileUI
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            int small = nowFont.Height;
-            Rectangle bar = new Rectangle(0, 0, Width, Math.Max(4, Height - small));
+            int timesHeight = nowFont.Height;
+            Rectangle bar = new Rectangle(0, 0, Width, Math.Max(4, Height - timesHeight));
             DrawBox(g, bar, Color.White, Blue);
             using (SolidBrush b = new SolidBrush(LightBlue))
             {
@@ -66,7 +66,7 @@ namespace MobileUI
             string status = string.Format("{0:0}%   {1}:{2:00}:{3:00} left", progress * 100, (int)left.TotalHours, left.Minutes, left.Seconds);
             DrawText(g, status, Font, Color.Black, bar, StringAlignment.Center, StringAlignment.Center, false);
 
-            Rectangle times = new Rectangle(0, bar.Bottom, Width, small);
+            Rectangle times = new Rectangle(0, bar.Bottom, Width, timesHeight);
             DrawText(g, "Started " + startTime.ToString("HH:mm"), nowFont, Blue, times, StringAlignment.Near, StringAlignment.Near, false);
             DrawText(g, "Ends " + (nowTime + left).ToString("HH:mm"), nowFont, Blue, times, StringAlignment.Far, StringAlignment.Near, false);
         }
