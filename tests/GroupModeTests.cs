@@ -125,7 +125,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J17, J15: a worker's presence sent to a subnet broadcast address reaches the master.
+        /// A worker's presence sent to a subnet broadcast address reaches the master.
         /// </summary>
         [Fact]
         public void MasterHearsAWorkerThroughABroadcastAddress()
@@ -142,7 +142,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J15: EDIT WORKERS, ADD clears the discovered units before the add screen was ever shown.
+        /// EDIT WORKERS, ADD clears the discovered units before the add screen was ever shown.
         /// </summary>
         [Fact]
         public void AddBeforeTheAddScreenWasShown()
@@ -154,7 +154,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J15: SAVE on a worker keeps its master in GroupConfig.xml, read back as at the next boot.
+        /// SAVE on a worker keeps its master in GroupConfig.xml, read back as at the next boot.
         /// </summary>
         [Fact]
         public void WorkerKeepsItsMasterOnSave()
@@ -205,7 +205,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J17: a worker whose configuration names its master takes the lock from that master only.
+        /// A worker whose configuration names its master takes the lock from that master only.
         /// </summary>
         [Fact]
         public void WorkerTakesTheLockFromItsMasterOnly()
@@ -257,7 +257,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J16: the load is checked again (RETRY) for the units that failed; the master counts only
+        /// The load is checked again (RETRY) for the units that failed; the master counts only
         /// when it failed too, and chips of another kind are refused on the retry as at first, the
         /// units asked to take part listed, not a known unit left out.
         /// </summary>
@@ -300,7 +300,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J16: right after RUN the master's GUI still waits for its Ready and the worker's last
+        /// Right after RUN the master's GUI still waits for its Ready and the worker's last
         /// presence says ProtocolParsed; the running page stays until both have run and ended.
         /// </summary>
         [Fact]

@@ -242,7 +242,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J4: pause at the next temperature step; a resume with the chip taken away stops at the
+        /// Pause at the next temperature step; a resume with the chip taken away stops at the
         /// resume load error, and with the chip back it resumes. Pause again, stay paused for over
         /// a minute, then abort: the run ends as aborted, with no vacuum error for the released
         /// chip, and no run time was counted for the pause.
@@ -281,7 +281,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J3, J5: through a long slice the progress is saved again once a minute has passed since
+        /// Through a long slice the progress is saved again once a minute has passed since
         /// the last save, and the record of the hold that ends the run stays for a restart.
         /// </summary>
         public static void ProgressSavedAndHoldKept()
@@ -302,8 +302,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// J2: a chip the instrument does not support is rejected, and the good chip placed then is
-        /// read and loaded. J3: a protocol that fails to parse says why. J6: a set point not
+        /// A chip the instrument does not support is rejected, and the good chip placed then is
+        /// read and loaded. A protocol that fails to parse says why. A set point not
         /// reached within the configured 5 s is a major error after 5 s.
         /// </summary>
         public static void RejectedChipParseErrorAndWatchdog()
