@@ -42,8 +42,8 @@ namespace GardeMex
             base.ShowScreen();
 
             // Clear; the old boxes are disposed with their window handles.
-            foreach (FluidRadioButton checkbo in checkBoxes)
-                checkbo.Dispose();
+            foreach (FluidRadioButton checkBox in checkBoxes)
+                checkBox.Dispose();
             checkBoxes.Clear();
             // Every showing starts from an empty grid with nothing selected; UpdateList then
             // rebuilds it from the discovered units.
@@ -68,12 +68,12 @@ namespace GardeMex
                     return;
 
                 List<FluidRadioButton> removeBoxes = new List<FluidRadioButton>();
-                foreach (FluidRadioButton checkbo in checkBoxes)
+                foreach (FluidRadioButton checkBox in checkBoxes)
                 {
                     bool found = false;
                     foreach (SlaveTC slave in context.CurrentDiscoveredSlaves)
                     {
-                        if (slave.SerialNumber == ((checkbo.Tag) as SlaveTC).SerialNumber)
+                        if (slave.SerialNumber == (checkBox.Tag as SlaveTC).SerialNumber)
                         {
                             found = true;
                             break;
@@ -85,7 +85,7 @@ namespace GardeMex
                     {
                         foreach (SlaveTC slave in context["SlaveList"] as List<SlaveTC>)
                         {
-                            if (slave.SerialNumber == ((checkbo.Tag) as SlaveTC).SerialNumber)
+                            if (slave.SerialNumber == (checkBox.Tag as SlaveTC).SerialNumber)
                             {
                                 found = false;
                                 break;
@@ -94,8 +94,8 @@ namespace GardeMex
                     }
                     if (!found)
                     {
-                        removeBoxes.Add(checkbo);
-                        this.panel1.Controls.Remove(checkbo);
+                        removeBoxes.Add(checkBox);
+                        this.panel1.Controls.Remove(checkBox);
                     }
                 }
                 // Finished this 2 stepped approach to remove items, to avoid the changed state issue becuase of
@@ -110,9 +110,9 @@ namespace GardeMex
                 foreach (SlaveTC slave in context.CurrentDiscoveredSlaves)
                 {
                     bool found = false;
-                    foreach (FluidRadioButton checkbo in checkBoxes)
+                    foreach (FluidRadioButton checkBox in checkBoxes)
                     {
-                        if (slave.SerialNumber == ((checkbo.Tag) as SlaveTC).SerialNumber)
+                        if (slave.SerialNumber == (checkBox.Tag as SlaveTC).SerialNumber)
                         {
                             found = true;
                             break;
@@ -192,8 +192,8 @@ namespace GardeMex
         private void tryAgainButton_Click(object sender, EventArgs e)
         {
             // Clear; the old boxes are disposed with their window handles.
-            foreach (FluidRadioButton checkbo in checkBoxes)
-                checkbo.Dispose();
+            foreach (FluidRadioButton checkBox in checkBoxes)
+                checkBox.Dispose();
             checkBoxes.Clear();
             this.panel1.Controls.Clear();
 
