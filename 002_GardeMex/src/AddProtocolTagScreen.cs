@@ -113,19 +113,19 @@ namespace GardeMex
 
         private void saveButton_Click(object sender, EventArgs e)
         {
-            int check = 0;
+            int checkedCount = 0;
             // The cast requires panelTags to hold only FluidCheckBox controls; ShowScreen adds
             // nothing else.
             foreach (FluidCheckBox cb in panelTags.Controls)
             {
                 if (cb.IsChecked)
                 {
-                    check++;
+                    checkedCount++;
                 }
             }
             // The limit covers tags already on the protocol. For example, 3 existing and 3 checked
             // gives 6, which is refused and adds nothing.
-            if (check + existingTags.Count > 5)
+            if (checkedCount + existingTags.Count > 5)
             {
                 fluidLabel1.Text = "You can only add up to 5 " + tagName + " at once";
                 fluidLabel1.IsError = true;
