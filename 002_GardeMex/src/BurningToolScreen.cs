@@ -27,7 +27,7 @@ namespace GardeMex
         private MobileUI.FluidLabel valuesLabel;
         private bool isBurning;
         private MobileUI.FluidButton startButton2;
-        private int ck;
+        private int saveTickCount;
         private DateTime last60;
         private MobileUI.FluidSimpleGrayButton vacuumOffButton;
         private MobileUI.FluidSimpleGrayButton vacuumOnButton;
@@ -57,16 +57,16 @@ namespace GardeMex
             // dropped.
             Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Pelmemex\\TCApplication", "TotalBurnTime", (int)totalTime.TotalMinutes, RegistryValueKind.DWord);
 
-            // ck runs 0..21, so SaveRegistry runs on every 22nd tick, about every 22 minutes;
-            // StopBurning also saves.
-            if (ck > 20)
+            // saveTickCount runs 0..21, so SaveRegistry runs on every 22nd tick, about every 22
+            // minutes; StopBurning also saves.
+            if (saveTickCount > 20)
             {
                 RootForm.SaveRegistry();
-                ck = 0;
+                saveTickCount = 0;
             }
             else
             {
-                ck++;
+                saveTickCount++;
             }
 
             // Checked only on a tick, so a run can end up to a minute past the limit.
@@ -93,7 +93,7 @@ namespace GardeMex
                 }
             }
 
-            if ((board != null))
+            if (board != null)
             {
                 // Paired with the removal in HideScreen so repeated show/hide does not stack
                 // handlers.
@@ -114,7 +114,7 @@ namespace GardeMex
 
         public override void HideScreen()
         {
-            if ((board != null))
+            if (board != null)
             {
                 board.MessageReceived -= new FirmwareInterface.MessageReceivedEventHandler(Board_MessageReceived);
                 try
