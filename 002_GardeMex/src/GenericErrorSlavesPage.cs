@@ -72,7 +72,7 @@ namespace GardeMex
                             context.Executor.QueueEvent(TCEvents.Unload);
 
                         // Now wait for the slaves to indicate they are unloaded (MasterGUIEvents.SlavesUnload)
-                        ((StateMachineEnvironment)context.GUI).AppendEvent(MasterGUIEvents.SlavesUnload);
+                        context.GUI.AppendEvent(MasterGUIEvents.SlavesUnload);
                         break;
 
                     // Mirrors RetryUnload with Load and SlavesLoad; keep the two cases in step.
@@ -90,7 +90,7 @@ namespace GardeMex
                         context.Executor.QueueEvent(TCEvents.Load);
 
                     // Now wait for the slaves to indicate they are loaded (MasterGUIEvents.SlavesLoad)
-                    ((StateMachineEnvironment)context.GUI).AppendEvent(MasterGUIEvents.SlavesLoad);
+                    context.GUI.AppendEvent(MasterGUIEvents.SlavesLoad);
                         break;
 
                     // Any other value sends and queues nothing.
@@ -111,7 +111,7 @@ namespace GardeMex
                 // This actually should go to all others slaves/master in the mode
                 context.SendUDPRequestMessage(message);
                 // We have to queue it to this one (GUI)
-                ((StateMachineEnvironment)context.GUI).AppendEvent(GUIEvents.Acknowledge);
+                context.GUI.AppendEvent(GUIEvents.Acknowledge);
 
                 // Send one via UDP and queue one locally.
                 message = new UDPExecuteMessage(context.SoftwareConfiguration.SerialNumber,
@@ -121,10 +121,10 @@ namespace GardeMex
                 // This actually should go to all others slaves/master in the mode
                 context.SendUDPRequestMessage(message);
                 // We have to queue it to this one (GUI)
-                ((StateMachineEnvironment)context.GUI).AppendEvent(GUIEvents.GotoExperimentScreen);
+                context.GUI.AppendEvent(GUIEvents.GotoExperimentScreen);
 
                 // And queue an ACk to the master when this error page is dismissed
-                ((StateMachineEnvironment)context.GUI).AppendEvent(MasterGUIEvents.Acknowledge);
+                context.GUI.AppendEvent(MasterGUIEvents.Acknowledge);
             }
         }
     }
