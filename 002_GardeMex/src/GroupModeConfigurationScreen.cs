@@ -44,18 +44,18 @@ namespace GardeMex
             // are kept across the edit-workers screen and Cancel, and are cleared only by Save.
             if (context["SlaveMember"] == null)
             {
-                SlaveTC send = new SlaveTC();
-                send.Name = "";
-                send.SerialNumber = context.SoftwareConfiguration.SerialNumber;
-                send.Master = null;
-                context["SlaveMember"] = send;
+                SlaveTC draft = new SlaveTC();
+                draft.Name = "";
+                draft.SerialNumber = context.SoftwareConfiguration.SerialNumber;
+                draft.Master = null;
+                context["SlaveMember"] = draft;
             }
             if (context["MasterMember"] == null)
             {
-                MasterTC send = new MasterTC();
-                send.Name = "";
-                send.SerialNumber = context.SoftwareConfiguration.SerialNumber;
-                context["MasterMember"] = send;
+                MasterTC draft = new MasterTC();
+                draft.Name = "";
+                draft.SerialNumber = context.SoftwareConfiguration.SerialNumber;
+                context["MasterMember"] = draft;
             }
 
             if (mode == GroupMode.Slave)
@@ -68,7 +68,7 @@ namespace GardeMex
             else if (mode == GroupMode.Master)
             {
                 GroupMaster member = (GroupMaster)context["MasterMember"];
-                StringBuilder slavesIps = new StringBuilder();
+                StringBuilder slavesText = new StringBuilder();
                 List<SlaveTC> list;
 
                 // A pending edited list from the edit-workers screen takes precedence over the
@@ -81,13 +81,13 @@ namespace GardeMex
                 {
                     // The separator goes only between entries, e.g. "A: 12, B: 34". An empty list
                     // gives empty text.
-                    if (slavesIps.Length > 0)
-                        slavesIps.Append(", ");
-                    slavesIps.Append(slave.Name);
-                    slavesIps.Append(": ");
-                    slavesIps.Append(slave.SerialNumber);
+                    if (slavesText.Length > 0)
+                        slavesText.Append(", ");
+                    slavesText.Append(slave.Name);
+                    slavesText.Append(": ");
+                    slavesText.Append(slave.SerialNumber);
                 }
-                slaveList.Text = slavesIps.ToString();
+                slaveList.Text = slavesText.ToString();
 
                 slaveList.Visible = true;
 
@@ -164,9 +164,9 @@ namespace GardeMex
             // until Save. An existing pending list is reused.
             if (context["SlaveList"] == null)
             {
-                List<SlaveTC> SlaveList = new List<SlaveTC>();
-                SlaveList.AddRange((context["MasterMember"] as GroupMaster).Slaves);
-                context["SlaveList"] = SlaveList;
+                List<SlaveTC> slaves = new List<SlaveTC>();
+                slaves.AddRange((context["MasterMember"] as GroupMaster).Slaves);
+                context["SlaveList"] = slaves;
             }                
             context.GUI.AppendEvent(GUIEvents.EditGroupSlave);
         }
