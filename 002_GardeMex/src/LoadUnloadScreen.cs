@@ -15,13 +15,13 @@ namespace GardeMex
         private string firstButtonEvent; //event triggered by the first button
         private string secondButtonEvent; //event triggered by the second button
 
-        private AnimateControl animtctl;
+        private AnimateControl animation;
         public LoadUnloadScreen()
         {
             InitializeComponent();
-            this.animtctl = new AnimateControl(214, GardeMex.Properties.Resources.instruction);
-            this.panel1.Controls.Add(this.animtctl);
-            this.animtctl.Location = new Point(0, 0);
+            this.animation = new AnimateControl(214, GardeMex.Properties.Resources.instruction);
+            this.panel1.Controls.Add(this.animation);
+            this.animation.Location = new Point(0, 0);
         }
 
         public override void ShowScreen()
@@ -33,17 +33,17 @@ namespace GardeMex
             lastScreenState = ScreenStates.None;
 
             // Start the instruction animation
-            this.animtctl.Init();
-            this.animtctl.Update();
+            this.animation.Init();
+            this.animation.Update();
             // 214 matches the value passed to the AnimateControl constructor.
-            this.animtctl.StartAnimation(214, 300, -1);
+            this.animation.StartAnimation(214, 300, -1);
         }
 
         public override void HideScreen()
         {
             // The animation is stopped before the base hide, so it does not keep running while the
             // screen is hidden.
-            this.animtctl.StopAnimation();
+            this.animation.StopAnimation();
 
             base.HideScreen();
         }
@@ -111,8 +111,8 @@ namespace GardeMex
                 }
                 this.ResumeLayout();
 
-                this.animtctl.Init();
-                this.animtctl.Update();
+                this.animation.Init();
+                this.animation.Update();
             }
 
             // These are recorded after the comparison so the next call sees only new changes.
