@@ -145,7 +145,6 @@ namespace GardeMex
         /// </summary>
         void TestThread()
         {
-            MethodInvoker handler = null;
             try
             {
                 lock (records)
@@ -155,14 +154,10 @@ namespace GardeMex
                 if (board == null)
                 {
                     isTesting = false;
-                    if (handler == null)
+                    this.BeginInvoke(new MethodInvoker(delegate()
                     {
-                        handler = new MethodInvoker(delegate()
-                        {
-                            statusLabel.Text = "Test done";
-                        });
-                    }
-                    this.BeginInvoke(handler);
+                        statusLabel.Text = "Test done";
+                    }));
                     return;
                 }
                 List<TestStep> testSteps = new List<TestStep>();
@@ -219,14 +214,10 @@ namespace GardeMex
                         }
                     }
                 }
-                if (handler == null)
+                this.BeginInvoke(new MethodInvoker(delegate()
                 {
-                    handler = new MethodInvoker(delegate()
-                    {
-                        statusLabel.Text = "Test done";
-                    });
-                }
-                this.BeginInvoke(handler);
+                    statusLabel.Text = "Test done";
+                }));
             }
             catch (ThreadAbortException) { isTesting = false; }
             catch (Exception ex)
