@@ -360,9 +360,9 @@ namespace GardeMex
                     // The ADC calibration is read only after power-on succeeds. The out arguments
                     // come back as gain, then offset.
                     ctc.Board.SetPower(true);
-                    int off, gain;
-                    ctc.Board.ReadADCCalibration(out gain, out off);
-                    fluidLabelADC.Text = String.Format("ADC: g={0}  o={1}", gain, off);
+                    int offset, gain;
+                    ctc.Board.ReadADCCalibration(out gain, out offset);
+                    fluidLabelADC.Text = String.Format("ADC: g={0}  o={1}", gain, offset);
                 }
             } catch (Exception ex) {
                 context.LastException = ex;
@@ -502,13 +502,13 @@ namespace GardeMex
             try {
                 if (ctc != null) {
                     // The raw reading is rounded to 2 decimals before conversion.
-                    decimal ret = Math.Round(ctc.Board.ReadVacuum(), 2);
+                    decimal psi = Math.Round(ctc.Board.ReadVacuum(), 2);
                     // Gauge pressure relative to 14.7 psi, converted to kPa
                     const decimal kPaPerPsi = 6.894757293168361m;
                     // The result is clamped to the range -101.5 to 0 kPa. A reading of 4.7 gives
                     // 6.8948 × -10 = -68.9 kPa after rounding. A reading of 0 gives -101.35, shown
                     // as -101.4. A reading of 15 gives +2.07, clamped to 0.
-                    decimal vkPa = Math.Max(-101.5m, Math.Min(0m, kPaPerPsi * (ret - 14.7m)));
+                    decimal vkPa = Math.Max(-101.5m, Math.Min(0m, kPaPerPsi * (psi - 14.7m)));
 
                     vacuumLabel.Text = String.Format("{0} kPa", Math.Round(vkPa, 1));
                 }
