@@ -10,7 +10,7 @@ namespace GardeMex
         private User lastUser; //the last logged on user; local jettisoning and local venting is for root only
 
         private bool?
-            lastIsPlateIn; //true if the later was in (filter - do not update screen buttons if the plate state did not change)     
+            lastIsPlateIn; //true if the plate was in (filter - do not update screen buttons if the plate state did not change)     
        
         private string firstButtonEvent; //event triggered by the first button
         private string secondButtonEvent; //event triggered by the second button
