@@ -68,18 +68,18 @@ namespace GardeMex {
 			set {
 				// The text is redrawn only when the rounded reading changes. A unit or
 				// display-mode switch therefore shows on the next different reading.
-				decimal M = Math.Round(value, 2);
-				if (lastVacuumPsi != M) {
+				decimal psi = Math.Round(value, 2);
+				if (lastVacuumPsi != psi) {
                     // Gauge pressure is relative to 14.7 psi and clamped to between -101.5 and 0
                     // kPa. For example, 4.7 psi gives -68.9 kPa and 0 psi gives -101.4 kPa. Any
                     // reading above 14.7 shows 0.
-                    decimal kpa = Math.Min(0.0M, 6.894757293168361M * (M - 14.7M));
+                    decimal kpa = Math.Min(0.0M, 6.894757293168361M * (psi - 14.7M));
                     kpa = Math.Max(-101.5M, kpa);
                     if (displayValue)
                     {
                         if (displayPsi)
                         {
-                            labelVacuum.Text = String.Format("{0} psi", M);
+                            labelVacuum.Text = String.Format("{0} psi", psi);
                         }
                         else
                         {
@@ -90,7 +90,7 @@ namespace GardeMex {
                     {
                         // A lower psi means a deeper vacuum, so a reading exactly at the threshold
                         // counts as Ready.
-                        if (M > vacuumThreshold)
+                        if (psi > vacuumThreshold)
                         {
                             labelVacuum.Text = "No Vacuum";
                         }
@@ -99,7 +99,7 @@ namespace GardeMex {
                             labelVacuum.Text = "Ready";
                         }
                     }
-                    lastVacuumPsi = M;
+                    lastVacuumPsi = psi;
 				}
 			}
 		}
