@@ -130,11 +130,11 @@ namespace GardeMex
 		{
 			// The editor gets a clone, so Protocol in the context stays the baseline that Check
 			// compares against.
-			editor.LoadProtocol((MobileUI.ProtocolInfo)info.Clone(), false);
+			editor.LoadProtocol(info.Clone(), false);
 			protocolNameLabel.Text = info.Name;
 		}
 
-		Protocol SaveProtocol()
+		Protocol GetEditedProtocol()
 		{
 			Protocol info = editor.ProtocolInfo as Protocol;
 			// If the editor's info is not a Protocol, an empty Protocol is returned, and Check
@@ -149,7 +149,7 @@ namespace GardeMex
 		/// </summary>
 		void Check()
 		{
-			context.EditProtocolContext.EditedProtocol = SaveProtocol();
+			context.EditProtocolContext.EditedProtocol = GetEditedProtocol();
 			bool edited = false;
 			if (context.EditProtocolContext.EditedProtocol.Segments.Count != context.EditProtocolContext.Protocol.Segments.Count ||
 				context.EditProtocolContext.EditedProtocol.RampRate != context.EditProtocolContext.Protocol.RampRate)
@@ -160,19 +160,19 @@ namespace GardeMex
 			{
 				for (int i = 0; i < context.EditProtocolContext.Protocol.Segments.Count; i++)
 				{
-					MobileUI.ProtocolSegmentInfo segment = context.EditProtocolContext.Protocol.Segments[i] as MobileUI.ProtocolSegmentInfo;
-					MobileUI.ProtocolSegmentInfo edited_segment = context.EditProtocolContext.EditedProtocol.Segments[i] as MobileUI.ProtocolSegmentInfo;
-					if (segment.Name != edited_segment.Name || segment.Repeats != edited_segment.Repeats ||
-						segment.Slices.Count != edited_segment.Slices.Count)
+					MobileUI.ProtocolSegmentInfo segment = context.EditProtocolContext.Protocol.Segments[i];
+					MobileUI.ProtocolSegmentInfo editedSegment = context.EditProtocolContext.EditedProtocol.Segments[i];
+					if (segment.Name != editedSegment.Name || segment.Repeats != editedSegment.Repeats ||
+						segment.Slices.Count != editedSegment.Slices.Count)
 					{
 						edited = true;
 						break;
 					}
 					for (int j = 0; j < segment.Slices.Count; j++)
 					{
-						MobileUI.ProtocolSliceInfo slice = segment.Slices[j] as MobileUI.ProtocolSliceInfo;
-						MobileUI.ProtocolSliceInfo edited_slice = edited_segment.Slices[j] as MobileUI.ProtocolSliceInfo;
-						if (slice.Name != edited_slice.Name || slice.Duration != edited_slice.Duration || slice.Temperature != edited_slice.Temperature)
+						MobileUI.ProtocolSliceInfo slice = segment.Slices[j];
+						MobileUI.ProtocolSliceInfo editedSlice = editedSegment.Slices[j];
+						if (slice.Name != editedSlice.Name || slice.Duration != editedSlice.Duration || slice.Temperature != editedSlice.Temperature)
 						{
 							edited = true;
 							break;
