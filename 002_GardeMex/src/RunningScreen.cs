@@ -170,10 +170,10 @@ namespace GardeMex
 			if(context.QUAROTO.ProtocolEstimatedTime != null)
 			{  // Not using QUAROTO's start time.
 				progressBar.StartTime = context.ProtocolStartTime;
-				TimeSpan? elapsed = context.QUAROTO.ProtocolRemainingTime;
-				if(elapsed != null)
+				TimeSpan? remainingTime = context.QUAROTO.ProtocolRemainingTime;
+				if(remainingTime != null)
 				{
-					progressBar.RemainingTime = elapsed.Value;
+					progressBar.RemainingTime = remainingTime.Value;
 				}
 				else
 				{
