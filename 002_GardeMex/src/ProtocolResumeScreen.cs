@@ -129,8 +129,7 @@ namespace GardeMex
 						String.Format("Trying to resume hold of protocol {0}", 
 						context.ResumedTcstate.CurrentProtocolFile));
 				}
-				Protocol p = context.ProtocolManager.LoadProtocol(context.ResumedTcstate.CurrentProtocolFile);
-				context.CurrentProtocol = p;
+				context.CurrentProtocol = context.ProtocolManager.LoadProtocol(context.ResumedTcstate.CurrentProtocolFile);
 			}
 			catch (Exception ex)
 			{
