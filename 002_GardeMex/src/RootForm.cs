@@ -201,8 +201,7 @@ namespace GardeMex
         /// </summary>
         public System.Windows.Forms.Timer CreateTimer()
         {
-            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
-            return t;
+            return new System.Windows.Forms.Timer();
         }
 
         public void DestroyTimer()
@@ -571,7 +570,7 @@ namespace GardeMex
         public static bool SaveRegistry()
         {
             // Saves the registry and returns false if we fail.
-            return (RegFlushKey(HKEY_LOCAL_MACHINE) == 0) ? true : false;
+            return RegFlushKey(HKEY_LOCAL_MACHINE) == 0;
         }
 
         #region Event Handlers
