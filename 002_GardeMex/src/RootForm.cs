@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using System.Threading;
-using System.Windows.Forms.Design;
 using System.Runtime.InteropServices;
-
-using GardeMex;
 
 namespace GardeMex
 {
