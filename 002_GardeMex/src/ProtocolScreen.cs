@@ -8,11 +8,11 @@ namespace GardeMex
 {
     public partial class ProtocolScreen : HalfScreenControl
     {
+        StringFormat protocolNameFormat;
         /// <summary>
         /// The last screen state applied, used to decide which event an item click queues and what
         /// the left-middle button does.
         /// </summary>
-        StringFormat protocolNameFormat;
         ScreenStates lastState;
         List<Protocol> lastProtocols;
 

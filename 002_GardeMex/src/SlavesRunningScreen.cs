@@ -9,12 +9,12 @@ namespace GardeMex
 	/// </summary>
 	public class SlavesRunningScreen : MasterModePage
 	{
+		private int CurrentSliceIndex;
+		private int CurrentSegIndex;
 		/// <summary>
 		/// Indices of the slice last pushed to the summary viewer. -1 means none has been pushed
 		/// yet.
 		/// </summary>
-		private int CurrentSliceIndex;
-		private int CurrentSegIndex;
 		private int LastSliceIndex;
 		private int LastSegIndex;
 		private System.ComponentModel.IContainer components = null;
