@@ -41,7 +41,7 @@ namespace GardeMex
             }
 		}
 
-        private void okButton_Click_1(object sender, EventArgs e)
+        private void okButton_Click(object sender, EventArgs e)
         {
             // ParseProtocol is queued ahead of Acknowledge, so parsing is handled first.
             context.Executor.QueueEvent(GUIEvents.ParseProtocol);
@@ -78,7 +78,7 @@ namespace GardeMex
             this.okButton.Size = new Size(135, 85);
             this.okButton.TabIndex = 34;
             this.okButton.Text = "RUN";
-            this.okButton.Click += new EventHandler(this.okButton_Click_1);
+            this.okButton.Click += new EventHandler(this.okButton_Click);
             // 
             // cancelButton
             // 
