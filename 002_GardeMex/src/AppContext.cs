@@ -1211,7 +1211,7 @@ namespace GardeMex
         {
             if (AutomationServer.Instance != null)
             {
-                AutomationServer.Instance.DispatchEvent(null, name, (Object)parameters);
+                AutomationServer.Instance.DispatchEvent(null, name, parameters);
             }
         }
 

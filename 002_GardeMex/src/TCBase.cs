@@ -33,7 +33,7 @@ namespace GardeMex
         {
             get
             {
-                return _currentIndex; ;
+                return _currentIndex;
             }
             set
             {
@@ -687,7 +687,7 @@ namespace GardeMex
         {
             sleepTimerDueSecs -= sleepTimerClickSecs;
             currentInstruction.RemainingTime -= sleepTimerClickSecs;
-            currentProgress = (float)Math.Min(1f, (float)(protocolEstimatedTime.Value.TotalSeconds - currentInstruction.RemainingTime) / (float)protocolEstimatedTime.Value.TotalSeconds);
+            currentProgress = Math.Min(1f, (float)(protocolEstimatedTime.Value.TotalSeconds - currentInstruction.RemainingTime) / (float)protocolEstimatedTime.Value.TotalSeconds);
             if (sleepTimerDueSecs <= 0)
             {
                 sleepTimer.Change(Timeout.Infinite, Timeout.Infinite);
@@ -722,24 +722,24 @@ namespace GardeMex
                 {
                     if (tcState1 != null && tcState0 != null)
                     {
-                        long ticks0 = ((TCState)tcState0).RecordTime.Ticks;
-                        long ticks1 = ((TCState)tcState1).RecordTime.Ticks;
+                        long ticks0 = tcState0.RecordTime.Ticks;
+                        long ticks1 = tcState1.RecordTime.Ticks;
                         if (ticks1 > ticks0)
                         {
-                            context.ResumedTcstate = (TCState)tcState1;
+                            context.ResumedTcstate = tcState1;
                         }
                         else
                         {
-                            context.ResumedTcstate = (TCState)tcState0;
+                            context.ResumedTcstate = tcState0;
                         }
                     }
                     else if (tcState0 != null)
                     {
-                        context.ResumedTcstate = (TCState)tcState0;
+                        context.ResumedTcstate = tcState0;
                     }
                     else
                     {
-                        context.ResumedTcstate = (TCState)tcState1;
+                        context.ResumedTcstate = tcState1;
                     }
                 }
             }
@@ -788,7 +788,7 @@ namespace GardeMex
         {
             if (File.Exists(PathManager.RampRatesConfigurationFile))
             {
-                context.RampRatesConfiguration = (RampRatesConfiguration)Storage.LoadXml<RampRatesConfiguration>(PathManager.RampRatesConfigurationFile);
+                context.RampRatesConfiguration = Storage.LoadXml<RampRatesConfiguration>(PathManager.RampRatesConfigurationFile);
             }
             else
             {
@@ -917,12 +917,12 @@ namespace GardeMex
 
         public virtual decimal ReadTemperature()
         {
-            return (decimal)0;
+            return 0;
         }
 
         public virtual decimal ReadAmbientTemp()
         {
-            return (decimal)25;
+            return 25;
            
         }
 
@@ -1026,7 +1026,7 @@ namespace GardeMex
                             {
                                 WaitTime = slice.Duration,
                                 Location = temperatureInstruction.Location,
-                                EstimatedTime = (int)slice.Duration
+                                EstimatedTime = slice.Duration
                             };
                             instructions.Enqueue(waitInstruction);
                             sliceindex++;
@@ -1107,14 +1107,14 @@ namespace GardeMex
                     currentInstruction = instructions.Dequeue();
                     if (currentInstruction is SetTemperatureInstruction)
                     {
-                        lastSetTemperatureInstruction = ((SetTemperatureInstruction)currentInstruction);
+                        lastSetTemperatureInstruction = (SetTemperatureInstruction)currentInstruction;
                         // The calibrated target is worked out at dequeue time from the hardware
                         // configuration current at that moment.
                         lastSetTemperatureInstruction.CalibratedTemperature = context.HardwareConfiguration.GetCalibratedTemperature(lastSetTemperatureInstruction.Temperature);
                     }
                     // Progress at the start of this instruction: with a 600 s total and 600 s left
                     // it is 0.
-                    currentProgress = (float)Math.Min(1f, (float)(protocolEstimatedTime.Value.TotalSeconds - currentInstruction.RemainingTime) / (float)protocolEstimatedTime.Value.TotalSeconds);
+                    currentProgress = Math.Min(1f, (float)(protocolEstimatedTime.Value.TotalSeconds - currentInstruction.RemainingTime) / (float)protocolEstimatedTime.Value.TotalSeconds);
                     currentInstructionCounter = currentInstructionCounter + 1;
                     currentActivity = currentInstruction.LocationDescription;
                 }

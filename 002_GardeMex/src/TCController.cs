@@ -246,8 +246,8 @@ namespace GardeMex
                             Logger.Log.Append(Logger.LogEventLevel.Verbose, "Hardware calibration found in eeprom - using heating and cooling current adjusts from eeprom");
                             // Raw EEPROM values are offset by 1000 and scaled by 1/1000: 1050
                             // gives 0.05, 950 gives -0.05, 1000 gives 0.
-                            context.HardwareConfiguration.Calibration.HeatingAdjust = ((decimal)heatingVal - 1000.0m) / 1000.0m;
-                            context.HardwareConfiguration.Calibration.CoolingAdjust = ((decimal)coolingVal - 1000.0m) / 1000.0m;
+                            context.HardwareConfiguration.Calibration.HeatingAdjust = (heatingVal - 1000.0m) / 1000.0m;
+                            context.HardwareConfiguration.Calibration.CoolingAdjust = (coolingVal - 1000.0m) / 1000.0m;
                         }
                         catch (Exception ex)
                         {
@@ -705,7 +705,7 @@ namespace GardeMex
                 this.autoCalHCC.CurrentIndex = 0;
                 this.calTemp = autoCalHCC.DefaultTemps[autoCalHCC.CurrentIndex];
                 this.autoCalStartTime = DateTime.Now;
-                this.autoCalDuration = (DateTime.Now - this.autoCalStartTime);
+                this.autoCalDuration = DateTime.Now - this.autoCalStartTime;
                 // Heater factors on the board are zeroed so adjustment starts from uncorrected
                 // heaters.
                 foreach (HeaterInfo heaterInfo in this.context.HardwareConfiguration.HeaterInfos)
@@ -925,7 +925,7 @@ namespace GardeMex
                         // The status text shows wall-clock time since the step began.
                         if (autoCalCount < this.autoCalStabilizationCount)
                         {
-                            autoCalDuration = (DateTime.Now - this.autoCalStartTime);
+                            autoCalDuration = DateTime.Now - this.autoCalStartTime;
                             this.context.AutoCalStatus = string.Format(
                                 "Waiting For Temperature to Stablize at {0} C. Time elapsed {1} min: {2} secs", this.calTemp
                                 , this.autoCalDuration.Minutes, this.autoCalDuration.Seconds);
@@ -956,7 +956,7 @@ namespace GardeMex
                     }
                 case AutoCalState.AdjustHeater:
                     {
-                        autoCalDuration = (DateTime.Now - this.autoCalStartTime);
+                        autoCalDuration = DateTime.Now - this.autoCalStartTime;
                         // Below 40 C no adjustment ticks run. The state falls straight through to
                         // verification and records the correction computed in Init.
                         if (autoCalCount < this.autoCalHeaterAdjustCount && calTemp >= 40)
