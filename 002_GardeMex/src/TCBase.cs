@@ -938,8 +938,7 @@ namespace GardeMex
             {
                 context.LastError = "The selected protocol is empty or does not exist";
                 context.LastErrorTitle = "Invalid protocol";
-                string message = "Empty protocol";
-                Logger.Log.Append(Logger.LogEventLevel.Error, message);
+                Logger.Log.Append(Logger.LogEventLevel.Error, "Empty protocol");
                 AppendEvent(ProtocolEvents.ProtocolParseError);
                 return;
             }

@@ -157,7 +157,6 @@ namespace GardeMex
                                 String[] serialparts = this.context.BoardSerialNumber.Split(new char[] { '-' });
                                 try
                                 {
-                                    String[] partlengths = { serialparts[0], serialparts[1] };
                                     Int32.Parse(serialparts[2]);
                                 }
                                 catch
