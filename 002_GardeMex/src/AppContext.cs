@@ -658,11 +658,11 @@ namespace GardeMex
                     {
                         if (groupMembership != null && groupMembership is MasterTC)
                         {
-                            MasterTC slv = groupMembership as MasterTC;
+                            MasterTC master = groupMembership as MasterTC;
 
                             bool notif = false;
                             DateTime now = DateTime.Now;
-                            foreach (SlaveTC slave in slv.Slaves)
+                            foreach (SlaveTC slave in master.Slaves)
                             {                                
                                 if (slave.LastIsPresent != slave.IsPresent)
                                 {

@@ -155,7 +155,7 @@ namespace GardeMex
 
             // Integer average over every slice of every segment, with repeats not counted and the
             // remainder truncated. Example: rates 10 and 15 give 25 / 2 = 12.
-            int avergaeRampRate = 0;
+            int averageRampRate = 0;
             int rampedSliceCount = 0;
             foreach (ProtocolSegmentTemplate segment in pm.Segments)
             {
@@ -171,7 +171,7 @@ namespace GardeMex
                     psliceInfo.Temperature = slice.Temperature;
 
                     ++rampedSliceCount;
-                    avergaeRampRate += slice.RampRate;
+                    averageRampRate += slice.RampRate;
 
                     psi.Slices.Add(psliceInfo);
                 }
@@ -182,8 +182,8 @@ namespace GardeMex
             // get and save the RampRate
             if (rampedSliceCount > 0)
             {
-                avergaeRampRate = avergaeRampRate / rampedSliceCount;
-                protocol.RampRate = context.FindBestRampRate(avergaeRampRate);
+                averageRampRate = averageRampRate / rampedSliceCount;
+                protocol.RampRate = context.FindBestRampRate(averageRampRate);
 
                 // write  ramp rate back into temp protocol model for use if machines run methods
                 foreach (ProtocolSegmentTemplate segment in pm.Segments)
@@ -243,12 +243,12 @@ namespace GardeMex
                 sgmt.Repeat = ps.Repeats;
 
                 // convert nested slices
-                foreach (ProtocolSliceInfo psrv in ps.Slices)
+                foreach (ProtocolSliceInfo sliceInfo in ps.Slices)
                 {
                     ProtocolSliceTemplate pslc = new ProtocolSliceTemplate();
-                    pslc.Name = psrv.Name;
-                    pslc.Duration = psrv.Duration;
-                    pslc.Temperature = psrv.Temperature;
+                    pslc.Name = sliceInfo.Name;
+                    pslc.Duration = sliceInfo.Duration;
+                    pslc.Temperature = sliceInfo.Temperature;
                     // Every slice waits to reach its temperature and captures no image, whatever
                     // the source file held.
                     pslc.WaitToReachTemp = true;

@@ -44,7 +44,7 @@ namespace GardeMex
         private Dictionary<int, double> autocalError = new Dictionary<int,double>();
         private Dictionary<int, double> autoCalErrorSum = new Dictionary<int, double>();
         private Dictionary<int, double> autoCalErrorDev = new Dictionary<int, double>();
-        private Dictionary<int, double> autoCalErrorError = new Dictionary<int, double>();
+        private Dictionary<int, double> autoCalPreviousError = new Dictionary<int, double>();
         private Dictionary<int, decimal> autoCalHeaterControlValue = new Dictionary<int, decimal>();
         private decimal calTemp = 95;
         private double autoCalAverageCentre4=0.0;
@@ -256,12 +256,12 @@ namespace GardeMex
 
                     try
                     {
-                        decimal detltaHeatingRampRate = 0.0m, detltaCoolingRampRate = 0.0m;
+                        decimal deltaHeatingRampRate = 0.0m, deltaCoolingRampRate = 0.0m;
                         // This read is attempted whether or not the magic number is present. On
                         // failure the ramp-rate deltas from the file stay.
-                        board.ReadRampRateAdjustment(ref detltaHeatingRampRate, ref detltaCoolingRampRate);
-                        context.HardwareConfiguration.Calibration.HeatingRampRateDelta = detltaHeatingRampRate;
-                        context.HardwareConfiguration.Calibration.CoolingRampRateDelta = detltaCoolingRampRate;
+                        board.ReadRampRateAdjustment(ref deltaHeatingRampRate, ref deltaCoolingRampRate);
+                        context.HardwareConfiguration.Calibration.HeatingRampRateDelta = deltaHeatingRampRate;
+                        context.HardwareConfiguration.Calibration.CoolingRampRateDelta = deltaCoolingRampRate;
                     }
                     catch (Exception ex)
                     {
@@ -289,8 +289,8 @@ namespace GardeMex
                     // 9.4315*(14.7-7)/9.2 ≈ 6.81. A lower reading means stronger vacuum, so Load
                     // and the auto-cal check both need a reading below this value.
                     decimal m_new = ((decimal)646 / (decimal)1000) * this.ambientAirPressure - ((decimal)647 / (decimal)10000);
-                    decimal delta統e_desired = (decimal)9.2;
-                    this.vacuumThreshold = this.ambientAirPressure - m_new * ((decimal)14.7 - this.context.HardwareConfiguration.VacuumThreshold) / delta統e_desired;
+                    decimal delta_desired = (decimal)9.2;
+                    this.vacuumThreshold = this.ambientAirPressure - m_new * ((decimal)14.7 - this.context.HardwareConfiguration.VacuumThreshold) / delta_desired;
                     this.context.VacuumThreshold = this.vacuumThreshold;
                     Logger.Log.Append(Logger.LogEventLevel.Debug, string.Format("Ambient air pressure is {0}psi ({2}kPa) - Calculated vacuum threshold is {1}psi ({3}kPa)", this.ambientAirPressure, this.vacuumThreshold,
                     TCContext.FormatTokPa(this.ambientAirPressure), TCContext.FormatTokPa(this.vacuumThreshold)));
@@ -683,14 +683,14 @@ namespace GardeMex
                 this.autocalError.Clear();
                 this.autoCalErrorSum.Clear();
                 this.autoCalErrorDev.Clear();
-                this.autoCalErrorError.Clear();
+                this.autoCalPreviousError.Clear();
                 this.autoCalHeaterControlValue.Clear();
                 foreach (HeaterInfo heater in this.context.HardwareConfiguration.HeaterInfos)
                 {
                     this.autocalError.Add(heater.Index, 0);
                     this.autoCalErrorSum.Add(heater.Index, 0);
                     this.autoCalErrorDev.Add(heater.Index, 0);
-                    this.autoCalErrorError.Add(heater.Index, 0);
+                    this.autoCalPreviousError.Add(heater.Index, 0);
                     this.autoCalHeaterControlValue.Add(heater.Index, 0);
                 }
                 this.autoCalAverageCentre4 = 0;
@@ -866,14 +866,14 @@ namespace GardeMex
                         this.autocalError.Clear();
                         this.autoCalErrorSum.Clear();
                         this.autoCalErrorDev.Clear();
-                        this.autoCalErrorError.Clear();
+                        this.autoCalPreviousError.Clear();
                         this.autoCalHeaterControlValue.Clear();
                         foreach (HeaterInfo heater in this.context.HardwareConfiguration.HeaterInfos)
                         {
                             this.autocalError.Add(heater.Index, 0);
                             this.autoCalErrorSum.Add(heater.Index, 0);
                             this.autoCalErrorDev.Add(heater.Index, 0);
-                            this.autoCalErrorError.Add(heater.Index, 0);
+                            this.autoCalPreviousError.Add(heater.Index, 0);
                             this.autoCalHeaterControlValue.Add(heater.Index, 0);
                         }
                         this.calTemp = autoCalHCC.DefaultTemps[autoCalHCC.CurrentIndex];
@@ -998,8 +998,8 @@ namespace GardeMex
                                     }
                                 }
                                 autoCalErrorSum[heater.Index] += autocalError[heater.Index];
-                                autoCalErrorDev[heater.Index] = autocalError[heater.Index] - autoCalErrorError[heater.Index];
-                                autoCalErrorError[heater.Index] = autocalError[heater.Index];
+                                autoCalErrorDev[heater.Index] = autocalError[heater.Index] - autoCalPreviousError[heater.Index];
+                                autoCalPreviousError[heater.Index] = autocalError[heater.Index];
                                 if (autoCalErrorSum[heater.Index] > double.MaxValue)
                                 {
                                     autoCalErrorSum[heater.Index] = double.MaxValue;
