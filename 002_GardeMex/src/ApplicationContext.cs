@@ -228,7 +228,7 @@ namespace GardeMex
             // Registry.GetValue returns null rather than "TC" when the key itself is missing,
             // which is why the null check below is needed. A value that is not a string makes the
             // cast throw.
-            var machineType = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Pelmemex\TCApplication", "MachineType", "TC");
+            var machineType = (string)Registry.GetValue(PathManager.RegistryRoot, "MachineType", "TC");
             if (machineType == null)
             {
                 machineType = "TC";
