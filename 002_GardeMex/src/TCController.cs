@@ -121,19 +121,19 @@ namespace GardeMex
                 this.board.QueryConfiguration();
 
                 int lidfanspeed = 0;
-                int kickspeed = 0;
+                int heatsinkspeed = 0;
                 int chassisspeed = 0;
-                board.ReadFanStatus(out lidfanspeed, out kickspeed, out chassisspeed);
-                Logger.Log.Append(Logger.LogEventLevel.Debug, "Fan Speed: " + lidfanspeed + " " + kickspeed + " " + chassisspeed);
+                board.ReadFanStatus(out lidfanspeed, out heatsinkspeed, out chassisspeed);
+                Logger.Log.Append(Logger.LogEventLevel.Debug, "Fan Speed: " + lidfanspeed + " " + heatsinkspeed + " " + chassisspeed);
                 Logger.Log.Append(Logger.LogEventLevel.Debug, "Fan Threshold: " + this.config.LidFanThreshold + " " + this.config.HeakSinkFanThreshold + " " + this.config.ChassisFanThreshold);
                 // Any fan below its threshold aborts boot before calibration or configuration is
                 // loaded. The finally block still frees the controller.
-                if (lidfanspeed < this.config.LidFanThreshold || kickspeed < this.config.HeakSinkFanThreshold || chassisspeed < this.config.ChassisFanThreshold)
+                if (lidfanspeed < this.config.LidFanThreshold || heatsinkspeed < this.config.HeakSinkFanThreshold || chassisspeed < this.config.ChassisFanThreshold)
                 {
                     this.context.LastErrorTitle = "Fan Error";
                     this.context.LastError = "";
                     if (lidfanspeed < this.config.LidFanThreshold) this.context.LastError = "Lid Fan is not working. ";
-                    if (kickspeed < this.config.HeakSinkFanThreshold) this.context.LastError += "Heat Sink Fan is not working. ";
+                    if (heatsinkspeed < this.config.HeakSinkFanThreshold) this.context.LastError += "Heat Sink Fan is not working. ";
                     if (chassisspeed < this.config.ChassisFanThreshold) this.context.LastError += "Chassis Fan is not working";
 
                     this.AppendEvent(TCEvents.MajorError);
