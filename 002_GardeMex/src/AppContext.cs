@@ -658,11 +658,11 @@ namespace GardeMex
                     {
                         if (groupMembership != null && groupMembership is MasterTC)
                         {
-                            MasterTC slv = groupMembership as MasterTC;
+                            MasterTC master = groupMembership as MasterTC;
 
                             bool notif = false;
                             DateTime now = DateTime.Now;
-                            foreach (SlaveTC slave in slv.Slaves)
+                            foreach (SlaveTC slave in master.Slaves)
                             {                                
                                 if (slave.LastIsPresent != slave.IsPresent)
                                 {
@@ -1211,7 +1211,7 @@ namespace GardeMex
         {
             if (AutomationServer.Instance != null)
             {
-                AutomationServer.Instance.DispatchEvent(null, name, (Object)parameters);
+                AutomationServer.Instance.DispatchEvent(null, name, parameters);
             }
         }
 

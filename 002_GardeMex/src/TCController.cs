@@ -44,7 +44,7 @@ namespace GardeMex
         private Dictionary<int, double> autocalError = new Dictionary<int,double>();
         private Dictionary<int, double> autoCalErrorSum = new Dictionary<int, double>();
         private Dictionary<int, double> autoCalErrorDev = new Dictionary<int, double>();
-        private Dictionary<int, double> autoCalErrorError = new Dictionary<int, double>();
+        private Dictionary<int, double> autoCalPreviousError = new Dictionary<int, double>();
         private Dictionary<int, decimal> autoCalHeaterControlValue = new Dictionary<int, decimal>();
         private decimal calTemp = 95;
         private double autoCalAverageCentre4=0.0;
@@ -121,19 +121,19 @@ namespace GardeMex
                 this.board.QueryConfiguration();
 
                 int lidfanspeed = 0;
-                int kickspeed = 0;
+                int heatsinkspeed = 0;
                 int chassisspeed = 0;
-                board.ReadFanStatus(out lidfanspeed, out kickspeed, out chassisspeed);
-                Logger.Log.Append(Logger.LogEventLevel.Debug, "Fan Speed: " + lidfanspeed + " " + kickspeed + " " + chassisspeed);
+                board.ReadFanStatus(out lidfanspeed, out heatsinkspeed, out chassisspeed);
+                Logger.Log.Append(Logger.LogEventLevel.Debug, "Fan Speed: " + lidfanspeed + " " + heatsinkspeed + " " + chassisspeed);
                 Logger.Log.Append(Logger.LogEventLevel.Debug, "Fan Threshold: " + this.config.LidFanThreshold + " " + this.config.HeakSinkFanThreshold + " " + this.config.ChassisFanThreshold);
                 // Any fan below its threshold aborts boot before calibration or configuration is
                 // loaded. The finally block still frees the controller.
-                if (lidfanspeed < this.config.LidFanThreshold || kickspeed < this.config.HeakSinkFanThreshold || chassisspeed < this.config.ChassisFanThreshold)
+                if (lidfanspeed < this.config.LidFanThreshold || heatsinkspeed < this.config.HeakSinkFanThreshold || chassisspeed < this.config.ChassisFanThreshold)
                 {
                     this.context.LastErrorTitle = "Fan Error";
                     this.context.LastError = "";
                     if (lidfanspeed < this.config.LidFanThreshold) this.context.LastError = "Lid Fan is not working. ";
-                    if (kickspeed < this.config.HeakSinkFanThreshold) this.context.LastError += "Heat Sink Fan is not working. ";
+                    if (heatsinkspeed < this.config.HeakSinkFanThreshold) this.context.LastError += "Heat Sink Fan is not working. ";
                     if (chassisspeed < this.config.ChassisFanThreshold) this.context.LastError += "Chassis Fan is not working";
 
                     this.AppendEvent(TCEvents.MajorError);
@@ -157,7 +157,6 @@ namespace GardeMex
                                 String[] serialparts = this.context.BoardSerialNumber.Split(new char[] { '-' });
                                 try
                                 {
-                                    String[] partlengths = { serialparts[0], serialparts[1] };
                                     Int32.Parse(serialparts[2]);
                                 }
                                 catch
@@ -246,8 +245,8 @@ namespace GardeMex
                             Logger.Log.Append(Logger.LogEventLevel.Verbose, "Hardware calibration found in eeprom - using heating and cooling current adjusts from eeprom");
                             // Raw EEPROM values are offset by 1000 and scaled by 1/1000: 1050
                             // gives 0.05, 950 gives -0.05, 1000 gives 0.
-                            context.HardwareConfiguration.Calibration.HeatingAdjust = ((decimal)heatingVal - 1000.0m) / 1000.0m;
-                            context.HardwareConfiguration.Calibration.CoolingAdjust = ((decimal)coolingVal - 1000.0m) / 1000.0m;
+                            context.HardwareConfiguration.Calibration.HeatingAdjust = (heatingVal - 1000.0m) / 1000.0m;
+                            context.HardwareConfiguration.Calibration.CoolingAdjust = (coolingVal - 1000.0m) / 1000.0m;
                         }
                         catch (Exception ex)
                         {
@@ -257,12 +256,12 @@ namespace GardeMex
 
                     try
                     {
-                        decimal detltaHeatingRampRate = 0.0m, detltaCoolingRampRate = 0.0m;
+                        decimal deltaHeatingRampRate = 0.0m, deltaCoolingRampRate = 0.0m;
                         // This read is attempted whether or not the magic number is present. On
                         // failure the ramp-rate deltas from the file stay.
-                        board.ReadRampRateAdjustment(ref detltaHeatingRampRate, ref detltaCoolingRampRate);
-                        context.HardwareConfiguration.Calibration.HeatingRampRateDelta = detltaHeatingRampRate;
-                        context.HardwareConfiguration.Calibration.CoolingRampRateDelta = detltaCoolingRampRate;
+                        board.ReadRampRateAdjustment(ref deltaHeatingRampRate, ref deltaCoolingRampRate);
+                        context.HardwareConfiguration.Calibration.HeatingRampRateDelta = deltaHeatingRampRate;
+                        context.HardwareConfiguration.Calibration.CoolingRampRateDelta = deltaCoolingRampRate;
                     }
                     catch (Exception ex)
                     {
@@ -290,8 +289,8 @@ namespace GardeMex
                     // 9.4315*(14.7-7)/9.2 ≈ 6.81. A lower reading means stronger vacuum, so Load
                     // and the auto-cal check both need a reading below this value.
                     decimal m_new = ((decimal)646 / (decimal)1000) * this.ambientAirPressure - ((decimal)647 / (decimal)10000);
-                    decimal delta統e_desired = (decimal)9.2;
-                    this.vacuumThreshold = this.ambientAirPressure - m_new * ((decimal)14.7 - this.context.HardwareConfiguration.VacuumThreshold) / delta統e_desired;
+                    decimal delta_desired = (decimal)9.2;
+                    this.vacuumThreshold = this.ambientAirPressure - m_new * ((decimal)14.7 - this.context.HardwareConfiguration.VacuumThreshold) / delta_desired;
                     this.context.VacuumThreshold = this.vacuumThreshold;
                     Logger.Log.Append(Logger.LogEventLevel.Debug, string.Format("Ambient air pressure is {0}psi ({2}kPa) - Calculated vacuum threshold is {1}psi ({3}kPa)", this.ambientAirPressure, this.vacuumThreshold,
                     TCContext.FormatTokPa(this.ambientAirPressure), TCContext.FormatTokPa(this.vacuumThreshold)));
@@ -684,14 +683,14 @@ namespace GardeMex
                 this.autocalError.Clear();
                 this.autoCalErrorSum.Clear();
                 this.autoCalErrorDev.Clear();
-                this.autoCalErrorError.Clear();
+                this.autoCalPreviousError.Clear();
                 this.autoCalHeaterControlValue.Clear();
                 foreach (HeaterInfo heater in this.context.HardwareConfiguration.HeaterInfos)
                 {
                     this.autocalError.Add(heater.Index, 0);
                     this.autoCalErrorSum.Add(heater.Index, 0);
                     this.autoCalErrorDev.Add(heater.Index, 0);
-                    this.autoCalErrorError.Add(heater.Index, 0);
+                    this.autoCalPreviousError.Add(heater.Index, 0);
                     this.autoCalHeaterControlValue.Add(heater.Index, 0);
                 }
                 this.autoCalAverageCentre4 = 0;
@@ -705,7 +704,7 @@ namespace GardeMex
                 this.autoCalHCC.CurrentIndex = 0;
                 this.calTemp = autoCalHCC.DefaultTemps[autoCalHCC.CurrentIndex];
                 this.autoCalStartTime = DateTime.Now;
-                this.autoCalDuration = (DateTime.Now - this.autoCalStartTime);
+                this.autoCalDuration = DateTime.Now - this.autoCalStartTime;
                 // Heater factors on the board are zeroed so adjustment starts from uncorrected
                 // heaters.
                 foreach (HeaterInfo heaterInfo in this.context.HardwareConfiguration.HeaterInfos)
@@ -867,14 +866,14 @@ namespace GardeMex
                         this.autocalError.Clear();
                         this.autoCalErrorSum.Clear();
                         this.autoCalErrorDev.Clear();
-                        this.autoCalErrorError.Clear();
+                        this.autoCalPreviousError.Clear();
                         this.autoCalHeaterControlValue.Clear();
                         foreach (HeaterInfo heater in this.context.HardwareConfiguration.HeaterInfos)
                         {
                             this.autocalError.Add(heater.Index, 0);
                             this.autoCalErrorSum.Add(heater.Index, 0);
                             this.autoCalErrorDev.Add(heater.Index, 0);
-                            this.autoCalErrorError.Add(heater.Index, 0);
+                            this.autoCalPreviousError.Add(heater.Index, 0);
                             this.autoCalHeaterControlValue.Add(heater.Index, 0);
                         }
                         this.calTemp = autoCalHCC.DefaultTemps[autoCalHCC.CurrentIndex];
@@ -925,7 +924,7 @@ namespace GardeMex
                         // The status text shows wall-clock time since the step began.
                         if (autoCalCount < this.autoCalStabilizationCount)
                         {
-                            autoCalDuration = (DateTime.Now - this.autoCalStartTime);
+                            autoCalDuration = DateTime.Now - this.autoCalStartTime;
                             this.context.AutoCalStatus = string.Format(
                                 "Waiting For Temperature to Stablize at {0} C. Time elapsed {1} min: {2} secs", this.calTemp
                                 , this.autoCalDuration.Minutes, this.autoCalDuration.Seconds);
@@ -956,7 +955,7 @@ namespace GardeMex
                     }
                 case AutoCalState.AdjustHeater:
                     {
-                        autoCalDuration = (DateTime.Now - this.autoCalStartTime);
+                        autoCalDuration = DateTime.Now - this.autoCalStartTime;
                         // Below 40 C no adjustment ticks run. The state falls straight through to
                         // verification and records the correction computed in Init.
                         if (autoCalCount < this.autoCalHeaterAdjustCount && calTemp >= 40)
@@ -999,8 +998,8 @@ namespace GardeMex
                                     }
                                 }
                                 autoCalErrorSum[heater.Index] += autocalError[heater.Index];
-                                autoCalErrorDev[heater.Index] = autocalError[heater.Index] - autoCalErrorError[heater.Index];
-                                autoCalErrorError[heater.Index] = autocalError[heater.Index];
+                                autoCalErrorDev[heater.Index] = autocalError[heater.Index] - autoCalPreviousError[heater.Index];
+                                autoCalPreviousError[heater.Index] = autocalError[heater.Index];
                                 if (autoCalErrorSum[heater.Index] > double.MaxValue)
                                 {
                                     autoCalErrorSum[heater.Index] = double.MaxValue;
