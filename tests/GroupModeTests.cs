@@ -131,7 +131,7 @@ namespace Tests
         public void MasterHearsAWorkerThroughABroadcastAddress()
         {
             SlaveTC worker = new SlaveTC { SerialNumber = "TC-W" };
-            MasterTC master = new MasterTC();
+            GroupMaster master = new GroupMaster();
             master.Slaves.Add(worker);
             context.GroupMembership = master;
             context.SendUDPRequestMessage(new UDPPresenceMessage("TC-W", "Bench 2", true, SlaveStatus.Unloaded, null, null));
@@ -266,7 +266,7 @@ namespace Tests
         {
             SlaveTC w1 = new SlaveTC { SerialNumber = "TC-W1", RequestLock = true }, w2 = new SlaveTC { SerialNumber = "TC-W2", RequestLock = true };
             SlaveTC w3 = new SlaveTC { SerialNumber = "TC-W3" };
-            MasterTC master = new MasterTC();
+            GroupMaster master = new GroupMaster();
             master.Slaves.AddRange(new[] { w1, w2, w3 });
             context.GroupMembership = master;
             context["ChipCount"] = 3;
@@ -309,7 +309,7 @@ namespace Tests
             TCExecutor executor = context.Executor;
             StateMachine.StateMachine gui = Member<StateMachine.StateMachine>("gui"), groupMode = GroupModeMachine();
             SlaveTC worker = new SlaveTC { SerialNumber = "TC-W", RequestLock = true, IsLocked = true, LastLockedAt = DateTime.Now, LastSeenAt = DateTime.Now, Status = SlaveStatus.ProtocolParsed };
-            MasterTC master = new MasterTC();
+            GroupMaster master = new GroupMaster();
             master.Slaves.Add(worker);
             context.GroupMembership = master;
             context["ChipCount"] = 2;

@@ -656,9 +656,9 @@ namespace GardeMex
                     }
                     else
                     {
-                        if (groupMembership != null && groupMembership is MasterTC)
+                        if (groupMembership != null && groupMembership is GroupMaster)
                         {
-                            MasterTC master = groupMembership as MasterTC;
+                            GroupMaster master = groupMembership as GroupMaster;
 
                             bool notif = false;
                             DateTime now = DateTime.Now;
@@ -750,9 +750,9 @@ namespace GardeMex
 
         public void UpdateSlaveLocks(UDPLockAcquiredMessage msg)
         {
-            if (groupMembership is MasterTC)
+            if (groupMembership is GroupMaster)
             {
-                MasterTC mstr = groupMembership as MasterTC;
+                GroupMaster mstr = groupMembership as GroupMaster;
                 foreach (SlaveTC slave in mstr.Slaves)
                 {
                     if (slave.SerialNumber == msg.ResponderAddress)
@@ -767,7 +767,7 @@ namespace GardeMex
 
         public void UpdateSlaveLocks(UDPLockReleasedMessage msg)
         {
-            if (groupMembership is MasterTC)
+            if (groupMembership is GroupMaster)
             {
                 foreach (SlaveTC slave in groupMaster.Slaves)
                 {
@@ -784,9 +784,9 @@ namespace GardeMex
         {
             bool slaveFound = false;
 
-            if (groupMembership is MasterTC)
+            if (groupMembership is GroupMaster)
             {
-                MasterTC mstr = groupMembership as MasterTC;
+                GroupMaster mstr = groupMembership as GroupMaster;
 
                 var notif = false;
 

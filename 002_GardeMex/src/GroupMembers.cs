@@ -4,13 +4,11 @@ using System.Collections.Generic;
 namespace GardeMex
 {
     /// <summary>
-    /// The part a unit plays in a group. Standalone is another name for Single; the mode is saved
-    /// by name in the group configuration.
+    /// The part a unit plays in a group; the mode is saved by name in the group configuration.
     /// </summary>
     public enum GroupMode
     {
         Single = 0,
-        Standalone = Single,
         Slave,
         Master
     }
@@ -35,13 +33,6 @@ namespace GardeMex
         {
             get { return slaves; }
         }
-    }
-
-    /// <summary>
-    /// This unit when it is configured as the master of a group.
-    /// </summary>
-    public class MasterTC : GroupMaster
-    {
     }
 
     /// <summary>

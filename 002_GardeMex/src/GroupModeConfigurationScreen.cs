@@ -52,7 +52,7 @@ namespace GardeMex
             }
             if (context["MasterMember"] == null)
             {
-                MasterTC draft = new MasterTC();
+                GroupMaster draft = new GroupMaster();
                 draft.Name = "";
                 draft.SerialNumber = context.SoftwareConfiguration.SerialNumber;
                 context["MasterMember"] = draft;

@@ -597,7 +597,7 @@ namespace GardeMex
             {
                 if (context.GroupMembership is SlaveTC)
                 {
-                    if (context.CurrentGroupMode == GroupMode.Standalone)
+                    if (context.CurrentGroupMode == GroupMode.Single)
                     {
                         context.Executor.QueueEvent(GUIEvents.EnterSlaveMode);
                     }
@@ -608,7 +608,7 @@ namespace GardeMex
                 }
                 else if (context.GroupMembership is GroupMaster)
                 {
-                    if (context.CurrentGroupMode == GroupMode.Standalone)
+                    if (context.CurrentGroupMode == GroupMode.Single)
                     {
                         // Entering master mode needs a login. Without one, the flag is set and the
                         // user screen is opened so login comes first. Worker mode needs no login.

@@ -67,7 +67,7 @@ namespace GardeMex
                 if (steps != null && steps.Count > 0)
                 {
                     currentSyncStep = steps[0];
-                    if (currentSyncStep.Direction == SynchronizationDirection.ToLocalMachine)
+                    if (currentSyncStep.Direction == SynchronizationDirection.FromThumbDrive)
                     {
                         labelName.Text = currentSyncStep.ExternalProtocol.Name;
                     }
@@ -76,11 +76,11 @@ namespace GardeMex
                         labelName.Text = currentSyncStep.LocalProtocol.Name;
                     }
 
-                    string description = (currentSyncStep.Direction == SynchronizationDirection.ToLocalMachine) ? currentSyncStep.ExternalProtocol.Description : currentSyncStep.LocalProtocol.Description;
+                    string description = (currentSyncStep.Direction == SynchronizationDirection.FromThumbDrive) ? currentSyncStep.ExternalProtocol.Description : currentSyncStep.LocalProtocol.Description;
 
                     labelDescription.Text = (String.IsNullOrEmpty(description)) ? "[No Description]" : description;
 
-                    labelModified.Text = (currentSyncStep.Direction == SynchronizationDirection.ToLocalMachine) ? currentSyncStep.ExternalProtocolDateTime.ToString() : currentSyncStep.LocalProtocolDateTime.ToString();
+                    labelModified.Text = (currentSyncStep.Direction == SynchronizationDirection.FromThumbDrive) ? currentSyncStep.ExternalProtocolDateTime.ToString() : currentSyncStep.LocalProtocolDateTime.ToString();
 
                     // DoNotAskOverwrite must hold a bool before this screen is shown, or the
                     // unboxing cast throws. Once it is true, every later step is copied without
@@ -93,7 +93,7 @@ namespace GardeMex
                         doNotAskRadioButton.IsChecked = false;
                         doNotAskRadioButton.Visible = true;
 
-                        if (currentSyncStep.Direction == SynchronizationDirection.ToLocalMachine)
+                        if (currentSyncStep.Direction == SynchronizationDirection.FromThumbDrive)
                         {
                             labelCopyMessage.Text = "Do you want to add this protocol from the USB drive?";
                         }
@@ -119,7 +119,7 @@ namespace GardeMex
                     }
                     else
                     {
-                        if (currentSyncStep.Direction == SynchronizationDirection.ToLocalMachine)
+                        if (currentSyncStep.Direction == SynchronizationDirection.FromThumbDrive)
                         {
                             labelCopyMessage.Text = "Adding from USB Drive...";
                         }

@@ -826,7 +826,7 @@ namespace GardeMex
                 }
                 else
                 {
-                    MasterTC m = new MasterTC();
+                    GroupMaster m = new GroupMaster();
                     if (conf.Slaves != null)
                     {
                         foreach (string slv in conf.Slaves)

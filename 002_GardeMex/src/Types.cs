@@ -118,11 +118,6 @@ namespace GardeMex
 		/// drive. Values follow declaration order, so reordering changes the number each one has.
 		/// </summary>
 		FromThumbDrive,
-		/// <summary>
-		/// The same as FromThumbDrive: a step reads ExternalProtocol from the USB drive. ToThumbDrive
-		/// writes LocalProtocol to it.
-		/// </summary>
-		ToLocalMachine = FromThumbDrive,
 		ToThumbDrive,
 		BothWays
 	};
