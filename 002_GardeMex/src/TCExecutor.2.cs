@@ -39,7 +39,7 @@ namespace GardeMex
             tc.Transitions.Add(new Transition(
                 StateMachine.State.DefaultState, boot));
 
-            Transition t = (new Transition(boot, unloaded, bootDone));
+            Transition t = new Transition(boot, unloaded, bootDone);
             tc.Transitions.Add(t);
             // Boot ends in unloaded whether or not a resume is pending.
             tc.Transitions.Add(
@@ -54,7 +54,7 @@ namespace GardeMex
 
             // MajorError from any substate of on, including a running protocol, leads to
             // forceShutdown.
-            t = (new Transition(on, forceShutdown, majorError));
+            t = new Transition(on, forceShutdown, majorError);
             t.TransitionActions.Add(new CommandAction(new DelegateCommand("Thermal cycles completed", delegate() { })));
             tc.Transitions.Add(t);
 
@@ -139,7 +139,7 @@ namespace GardeMex
 
             protocolRunningState.Transitions.Add(new Transition(readInstructionState, instructionReadJunction, instructionEvent));
 
-            Transition tt = (new Transition(instructionReadJunction, settingTemperatureState));
+            Transition tt = new Transition(instructionReadJunction, settingTemperatureState);
                 tt.Condition = new DelegateCondition(
                     delegate()
                     {
@@ -148,7 +148,7 @@ namespace GardeMex
 
             protocolRunningState.Transitions.Add(tt);
 
-            tt = (new Transition(instructionReadJunction, waitInstructionState));
+            tt = new Transition(instructionReadJunction, waitInstructionState);
             tt.Condition = new DelegateCondition(
                 delegate()
                 {
@@ -162,7 +162,7 @@ namespace GardeMex
                        {
                            // The direct cast holds, because the guard on the junction only lets
                            // SetTemperatureInstruction in.
-                           SetTemperatureInstruction instr = ((SetTemperatureInstruction)this.env.CurrentInstruction);
+                           SetTemperatureInstruction instr = (SetTemperatureInstruction)this.env.CurrentInstruction;
 
                            // The calibrated value is stored on the instruction, because the
                            // tolerance check compares readings against it.
@@ -227,7 +227,7 @@ namespace GardeMex
             tt.Condition = new DelegateCondition(
                 delegate()
                 {
-                    SetTemperatureInstruction si = (this.env.CurrentInstruction as SetTemperatureInstruction);
+                    SetTemperatureInstruction si = this.env.CurrentInstruction as SetTemperatureInstruction;
 
                     // Keep polling while the reading is further than TemperatureTolerance from the
                     // calibrated target, not the raw one. Example: target 95.0, reading 94.3 and

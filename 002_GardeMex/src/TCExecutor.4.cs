@@ -914,7 +914,7 @@ namespace GardeMex
 			copyProtocolScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Copy Protocols", delegate { guiEnv.SwitchScreen(Screens.ManageProtocols, ScreenStates.CopyProtocols); })));
 			// The prompt switches to overwrite wording and an OVERWRITE button when the protocol
 			// would replace an existing one.
-			confirmProtocolAdd.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Confirm add Protocols", delegate { Protocol p = ((Protocol)context["EditProtocol"]); string title, msg, accept;if(context.ProtocolManager.WillOverwrite(p)) {  title = "Confirm Overwrite Protocol"; msg = string.Format("There is already a protocol with the same name '{0}'.  Are you sure you want to overwrite it?", p.Name); accept = "OVERWRITE";} else {title = "Confirm Add Protocol"; msg = string.Format("Are you sure you want to add the protocol'{0}' ?", p.Name); accept = "ADD";} context.RootForm.ShowConfirmScreen(title, msg, "CANCEL", accept, GUIEvents.Cancel,GUIEvents.Acknowledge);  })));
+			confirmProtocolAdd.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Confirm add Protocols", delegate { Protocol p = (Protocol)context["EditProtocol"]; string title, msg, accept;if(context.ProtocolManager.WillOverwrite(p)) {  title = "Confirm Overwrite Protocol"; msg = string.Format("There is already a protocol with the same name '{0}'.  Are you sure you want to overwrite it?", p.Name); accept = "OVERWRITE";} else {title = "Confirm Add Protocol"; msg = string.Format("Are you sure you want to add the protocol'{0}' ?", p.Name); accept = "ADD";} context.RootForm.ShowConfirmScreen(title, msg, "CANCEL", accept, GUIEvents.Cancel,GUIEvents.Acknowledge);  })));
 
 			guiOn.Transitions.Add(new Transition(manageProtocolsScreen, newProtocolNameInputScreen, GUIEvents.NewProtocol));
 			newProtocolNameInputScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "input new protocol name", delegate { context.RootForm.InputText(KeyboardMode.AlphaNumeric, "Enter name for new protocol ", null, context.ProtocolNameValidator, "OK");})));
@@ -1293,8 +1293,8 @@ namespace GardeMex
 				                                          	double[] y = new double[heater.Temps.Count];
 				                                          	for(int i = 0; i < x.Length;i++)
 				                                          	{
-				                                          		x[i] = (double)((double)heater.Temps[i] - 35.0);
-				                                          		y[i] = (double)((double)heater.Corrections[i]);
+				                                          		x[i] = (double)heater.Temps[i] - 35.0;
+				                                          		y[i] = (double)heater.Corrections[i];
 				                                          	}
 				                                          	double [] result =  DotNetMatrix.LeastSquareSolver.Solve(x, y, 1);
 				                                          	calib.A = 0.0M;
@@ -1361,8 +1361,8 @@ namespace GardeMex
 				                                          	double[] y = new double[heater.Temps.Count];
 				                                          	for(int i = 0; i < x.Length;i++)
 				                                          	{
-				                                          		x[i] = (double)((double)heater.Temps[i] - 35.0);
-				                                          		y[i] = (double)((double)heater.Corrections[i]);
+				                                          		x[i] = (double)heater.Temps[i] - 35.0;
+				                                          		y[i] = (double)heater.Corrections[i];
 				                                          	}
 				                                          	double [] result =  DotNetMatrix.LeastSquareSolver.Solve(x, y, 1);
 				                                          	calib.A = 0.0M;
