@@ -232,9 +232,7 @@ namespace GardeMex
                     // Keep polling while the reading is further than TemperatureTolerance from the
                     // calibrated target, not the raw one. Example: target 95.0, reading 94.3 and
                     // tolerance 0.5 give a gap of 0.7, so the temperature is read again.
-                    bool b = Math.Abs((decimal)si.CalibratedTemperature - this.env.CurrentTemperature.Value) > env.TemperatureTolerance;
-
-                    return b;
+                    return Math.Abs((decimal)si.CalibratedTemperature - this.env.CurrentTemperature.Value) > env.TemperatureTolerance;
                 });
 
                // Pause or abort is honoured between reads, so a long temperature wait can be

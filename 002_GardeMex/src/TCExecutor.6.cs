@@ -415,7 +415,6 @@ namespace GardeMex {
                             // all be accounted for.
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
-                            StringBuilder sb = new StringBuilder();
                             int numUnloaded;
                             int numDone;
                             List<SlaveTC> errorList = new List<SlaveTC>();
@@ -833,7 +832,6 @@ namespace GardeMex {
                         delegate() {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
-                            StringBuilder sb = new StringBuilder();
                             int numParsed;
                             int numDone;
                             List<SlaveTC> errorList = new List<SlaveTC>();
@@ -915,7 +913,6 @@ namespace GardeMex {
                         delegate() {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
-                            StringBuilder sb = new StringBuilder();
                             int numLoaded;
                             int numDone;
                             List<SlaveTC> errorList = new List<SlaveTC>();
@@ -1131,7 +1128,6 @@ namespace GardeMex {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
                             int numUnloaded, numDone;
-                            StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
 
@@ -1217,7 +1213,6 @@ namespace GardeMex {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
                             int numUnloaded, numDone;
-                            StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
 
@@ -1333,7 +1328,6 @@ namespace GardeMex {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
                             int numLoaded, numDone;
-                            StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
                             // This reads what the failed load verification stored. The cast
