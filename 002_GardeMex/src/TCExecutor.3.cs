@@ -117,9 +117,7 @@ namespace GardeMex
             // Screens for holding protocol info during saving
             savingProtocolsScreen = new State("SAVE_NEW_PROTOCOL");
             savingProtocolErrorScreen = new State("SAVE_NEW_PROTOCOL_ERROR");
-            // The field is spelled prtocolSavedScreen while its label is PROTOCOL_SAVED_SCREEN.
-            // References must use the field spelling as it stands.
-            prtocolSavedScreen = new State("PROTOCOL_SAVED_SCREEN");
+            protocolSavedScreen = new State("PROTOCOL_SAVED_SCREEN");
 
             confirmSaveProtocolJunction = new TransitionJunction();
             confirmSaveProtocolScreen = new State("CONFIRM_SAVE_PROTOCOL_SCREEN");

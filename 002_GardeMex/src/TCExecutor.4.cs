@@ -111,7 +111,7 @@ namespace GardeMex
 			guiOn.States.Add(confirmSaveProtocolScreen);
 			guiOn.States.Add(savingProtocolsScreen);
 			guiOn.States.Add(savingProtocolErrorScreen);
-			guiOn.States.Add(prtocolSavedScreen);
+			guiOn.States.Add(protocolSavedScreen);
 			guiOn.States.Add(protocolIOErrorScreen);
 			guiOn.States.Add(addProtocolScreen);
 			guiOn.States.Add(copyProtocolScreen);
@@ -1025,10 +1025,10 @@ namespace GardeMex
 				QueueEvent(GUIEvents.ProtocolSaved);
 				})));
 			guiOn.Transitions.Add(new Transition(confirmSaveProtocolScreen, displayEditProtocolScreen, GUIEvents.Cancel));
-			t= new Transition(savingProtocolsScreen, prtocolSavedScreen, GUIEvents.ProtocolSaved);
+			t= new Transition(savingProtocolsScreen, protocolSavedScreen, GUIEvents.ProtocolSaved);
 			guiOn.Transitions.Add(t);
-			guiOn.Transitions.Add(new Transition(prtocolSavedScreen, editLocalProtocolScreen, GUIEvents.Acknowledge));
-			prtocolSavedScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand("Show protocol editor", delegate {context["InfoMessage"] = string.Format("Protocol '{0}' has been saved",  context.EditProtocolContext.EditedProtocol.Name); guiEnv.SwitchScreen(Screens.GenericInfo);})));
+			guiOn.Transitions.Add(new Transition(protocolSavedScreen, editLocalProtocolScreen, GUIEvents.Acknowledge));
+			protocolSavedScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand("Show protocol editor", delegate {context["InfoMessage"] = string.Format("Protocol '{0}' has been saved",  context.EditProtocolContext.EditedProtocol.Name); guiEnv.SwitchScreen(Screens.GenericInfo);})));
 			
 			guiOn.Transitions.Add(new Transition(savingProtocolsScreen, savingProtocolErrorScreen, GUIEvents.ProtocolSaveError));
 			// Action is reset so that returning to the editor does not resume a half-finished

@@ -102,7 +102,7 @@ namespace GardeMex
             protocolIOErrorScreen, editProtocolName, confirmProtocolSave, protocolSynchronizingScreen, protocolSynchronizationDone,
             editProtocolTags, addProtocolTags, addProtocolSubTags, createProtocolTag, createProtocolSubTag,
             editProtocolHoldingTemp, clearProtocolHoldingTemp, editProtocolNamePropertiesScreen, savingProtocolsScreen,
-            savingProtocolErrorScreen, prtocolSavedScreen;
+            savingProtocolErrorScreen, protocolSavedScreen;
 
         // Manual control screen states
         State confirmManualControlScreen, manualControlScreen, manualControlErrorScreen, editManualTempScreen,
