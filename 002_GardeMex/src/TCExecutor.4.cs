@@ -1442,20 +1442,20 @@ namespace GardeMex
 			calibrationScreensOn.Transitions.Add(new Transition(calibrationSetTempScreenStart, calibrationSetTempScreen, GUIEvents.Next));
 			
 			calibrationSetTempScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Set temperature", delegate {   ActiveHardwareCalibrationInfo info = (ActiveHardwareCalibrationInfo)context["ActiveCalibrationInfo"];
-				                                          decimal tempTemp;
+				                                          decimal targetTemp;
 				                                          foreach(ActiveHeaterCalibrationInfo heater in info.Heaters)
 				                                          {
-			                                          		tempTemp = info.DefaultTemps[info.CurrentIndex];
+			                                          		targetTemp = info.DefaultTemps[info.CurrentIndex];
 			                                          		// Predicted correction for this point, using the
 			                                          		// quadratic form A*(T-35)^2 + B*(T-35) + C. With A =
 			                                          		// 0, B = 0.1, C = 0.5 and T = 55 it gives 2.5. If
 			                                          		// the heater already has a recorded point at exactly
 			                                          		// T, that recorded correction replaces the
 			                                          		// prediction.
-			                                          		heater.CurrentCorrection = heater.A * (tempTemp - (decimal)35.0) * (tempTemp - (decimal)35.0) + heater.B * (tempTemp - (decimal)35.0) + heater.C;
+			                                          		heater.CurrentCorrection = heater.A * (targetTemp - (decimal)35.0) * (targetTemp - (decimal)35.0) + heater.B * (targetTemp - (decimal)35.0) + heater.C;
 				                                          		for(int i = 0; i < heater.Temps.Count; i++)
 				                                          		{
-				                                          			if(heater.Temps[i] == tempTemp)
+				                                          			if(heater.Temps[i] == targetTemp)
 				                                          				heater.CurrentCorrection = heater.Corrections[i];
 				                                          		}
 				                                          		
@@ -1539,7 +1539,7 @@ namespace GardeMex
 			// Only acts when the environment is a TCController; otherwise acknowledging changes
 			// nothing. The value is clamped to 4..99, so 120 sets 99 and 2 sets 4. Conversion or
 			// device errors are reported through ManualControlError.
-			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand("Set temp", delegate {if(env is TCController) { TCController board = (env as TCController); try { decimal value = Convert.ToDecimal(context["EditText"]);  value = Math.Min(99.0M, Math.Max(4.0M, value)); ((FirmwareInterface.MicrocontrollerDevice)board.Board).SetTargetTemp(value); }catch(Exception e){context.LastException = e; context.LastErrorTitle = "Unable to set target temperature"; context.LastError = "Details of error:\n" + e.ToString(); QueueEvent(GUIEvents.ManualControlError); }  } })));
+			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand("Set temp", delegate {if(env is TCController) { TCController controller = env as TCController; try { decimal value = Convert.ToDecimal(context["EditText"]);  value = Math.Min(99.0M, Math.Max(4.0M, value)); ((FirmwareInterface.MicrocontrollerDevice)controller.Board).SetTargetTemp(value); }catch(Exception e){context.LastException = e; context.LastErrorTitle = "Unable to set target temperature"; context.LastError = "Details of error:\n" + e.ToString(); QueueEvent(GUIEvents.ManualControlError); }  } })));
 			guiOn.Transitions.Add(t);
 			
 			guiOn.Transitions.Add(new Transition(manualControlScreen, editManualRampRateScreen, GUIEvents.EditManualRampRate));
@@ -1551,7 +1551,7 @@ namespace GardeMex
 			t = new Transition(editManualRampRateScreen, manualControlScreen, GUIEvents.Acknowledge);
 			// Ramp rate is clamped to 0.5..9, so 12 sets 9 and 0.2 sets 0.5. On success the screen
 			// is refreshed.
-			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand("Set ramp rate", delegate {if(env is TCController) { TCController board = (env as TCController); try { decimal value = Convert.ToDecimal(context["EditText"]);  value = Math.Min(9.0M, Math.Max(0.5M, value)); board.SetRampRate(value);  QueueEvent(GUIEvents.UpdateScreen);}catch(Exception e){context.LastException = e; context.LastErrorTitle = "Unable to set ramp rate"; context.LastError = "Details of error:\n" + e.ToString(); QueueEvent(GUIEvents.ManualControlError); }  } })));
+			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand("Set ramp rate", delegate {if(env is TCController) { TCController controller = env as TCController; try { decimal value = Convert.ToDecimal(context["EditText"]);  value = Math.Min(9.0M, Math.Max(0.5M, value)); controller.SetRampRate(value);  QueueEvent(GUIEvents.UpdateScreen);}catch(Exception e){context.LastException = e; context.LastErrorTitle = "Unable to set ramp rate"; context.LastError = "Details of error:\n" + e.ToString(); QueueEvent(GUIEvents.ManualControlError); }  } })));
 			guiOn.Transitions.Add(t);
 
 			
@@ -1563,7 +1563,7 @@ namespace GardeMex
 	
 			t = new Transition(editManualOverdriveFactorScreen, manualControlScreen, GUIEvents.Acknowledge);
 			// Overdrive factor is clamped to 0..0.4, so 0.5 sets 0.4 and -1 sets 0.
-			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand("Set overdrive factor", delegate {if(env is TCController) { TCController board = (env as TCController); try { decimal value = Convert.ToDecimal(context["EditText"]);  value = Math.Min(0.4M, Math.Max(0.0M, value)); ((FirmwareInterface.MicrocontrollerDevice)board.Board).SetOverdriveFactor(value);  QueueEvent(GUIEvents.UpdateScreen);}catch(Exception e){context.LastException = e; context.LastErrorTitle = "Unable to set overdrive factor"; context.LastError = "Details of error:\n" + e.ToString(); QueueEvent(GUIEvents.ManualControlError); }  } })));
+			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand("Set overdrive factor", delegate {if(env is TCController) { TCController controller = env as TCController; try { decimal value = Convert.ToDecimal(context["EditText"]);  value = Math.Min(0.4M, Math.Max(0.0M, value)); ((FirmwareInterface.MicrocontrollerDevice)controller.Board).SetOverdriveFactor(value);  QueueEvent(GUIEvents.UpdateScreen);}catch(Exception e){context.LastException = e; context.LastErrorTitle = "Unable to set overdrive factor"; context.LastError = "Details of error:\n" + e.ToString(); QueueEvent(GUIEvents.ManualControlError); }  } })));
 			guiOn.Transitions.Add(t);
 			
 			t = new Transition(manualControlScreen, unloadedScreen, GUIEvents.ExitManualControl);

@@ -995,10 +995,10 @@ namespace GardeMex {
                             StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
-                            // chipGroupZero holds the three-character prefix of the first valid
+                            // firstChipGroup holds the three-character prefix of the first valid
                             // barcode. It stays null when no unit reported one, and then no
                             // incompatibility can be raised.
-                            string chipGroupZero = null;
+                            string firstChipGroup = null;
                             bool chipsIncompatible = false;
 
                             // Barcodes and statuses are wiped before polling, so only fresh
@@ -1034,12 +1034,12 @@ namespace GardeMex {
                                             // in the compatibility check; null or other lengths
                                             // are skipped. The first prefix seen becomes the
                                             // reference, and any later prefix that differs marks
-                                            // the set incompatible. chipGroupZero and
+                                            // the set incompatible. firstChipGroup and
                                             // chipsIncompatible survive across polling passes.
                                             if (slave.ChipBarcode != null && slave.ChipBarcode.Length == 10) {
-                                                if (chipGroupZero == null) {
-                                                    chipGroupZero = slave.ChipBarcode.Substring(0, 3);
-                                                } else if (chipGroupZero != slave.ChipBarcode.Substring(0, 3)) {
+                                                if (firstChipGroup == null) {
+                                                    firstChipGroup = slave.ChipBarcode.Substring(0, 3);
+                                                } else if (firstChipGroup != slave.ChipBarcode.Substring(0, 3)) {
                                                     chipsIncompatible = true;
                                                 }
                                             }
@@ -1061,9 +1061,9 @@ namespace GardeMex {
                                     numLoaded++;
                                     numDone++;
                                     if (context.CurrentBarcode != null && context.CurrentBarcode.Length == 10) {
-                                        if (chipGroupZero == null) {
-                                            chipGroupZero = context.CurrentBarcode.Substring(0, 3);
-                                        } else if (chipGroupZero != context.CurrentBarcode.Substring(0, 3)) {
+                                        if (firstChipGroup == null) {
+                                            firstChipGroup = context.CurrentBarcode.Substring(0, 3);
+                                        } else if (firstChipGroup != context.CurrentBarcode.Substring(0, 3)) {
                                             chipsIncompatible = true;
                                         }
                                     }
@@ -1081,7 +1081,7 @@ namespace GardeMex {
                                     // reports Loaded. Every locked slave and the master are then
                                     // listed as in error, and the description is a fixed sentence rather
                                     // than BuildSlavesError.
-                                    if (chipsIncompatible && chipGroupZero != null) {
+                                    if (chipsIncompatible && firstChipGroup != null) {
                                         foreach (SlaveTC slave in context.groupMaster.Slaves) {
                                             if (slave.RequestLock && !errorList.Contains(slave)) {
                                                 errorList.Add(slave);

@@ -65,14 +65,14 @@ namespace GardeMex
                 if (slave.RequestLock)
                     barcodes.Add(slave.ChipBarcode);
             }
-            string chipGroupZero = null;
+            string firstChipGroup = null;
             foreach (string barcode in barcodes)
             {
                 if (barcode != null && barcode.Length == 10)
                 {
-                    if (chipGroupZero == null)
-                        chipGroupZero = barcode.Substring(0, 3);
-                    else if (chipGroupZero != barcode.Substring(0, 3))
+                    if (firstChipGroup == null)
+                        firstChipGroup = barcode.Substring(0, 3);
+                    else if (firstChipGroup != barcode.Substring(0, 3))
                         return true;
                 }
             }
@@ -84,9 +84,9 @@ namespace GardeMex
         /// command expects. In any other state, or for an unrecognised command string, the call
         /// does nothing.
         /// </summary>
-        public void ExecuteSlaveCommand(string cm)
+        public void ExecuteSlaveCommand(string command)
         {
-            if (cm == "RunLoadingProtocol")
+            if (command == "RunLoadingProtocol")
             {
                 if (currentActiveStates[gui] == experimentScreen)
                 {
@@ -94,7 +94,7 @@ namespace GardeMex
                 }
                 return;
             }
-            if (cm == "RunParsingProtocol")
+            if (command == "RunParsingProtocol")
             {
                 if (currentActiveStates[gui] == runProtocolConfirmScreen)
                 {
@@ -102,7 +102,7 @@ namespace GardeMex
                 }
                 return;
             }
-            if (cm == "GotoUnloadedScreen")
+            if (command == "GotoUnloadedScreen")
             {
                 if (currentActiveStates[gui] == startupUnloadedScreen)
                 {
