@@ -5,8 +5,6 @@ using MobileUI;
 using ZaltaDex;
 using Logger;
 using System.IO;
-using Microsoft.Win32;
-using FirmwareInterface;
 
 namespace GardeMex
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using MobileUI;
 using StateMachine;
-using ZaltaDex;
 
 namespace GardeMex
 {

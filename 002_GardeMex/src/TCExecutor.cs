@@ -1,9 +1,4 @@
-using System;
 using StateMachine;
-using System.Windows.Forms;
-using System.Threading;
-using ZaltaDex;
-using System.Net.NetworkInformation;
 
 namespace GardeMex
 {
