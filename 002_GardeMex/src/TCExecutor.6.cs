@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
@@ -415,7 +414,6 @@ namespace GardeMex {
                             // all be accounted for.
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
-                            StringBuilder sb = new StringBuilder();
                             int numUnloaded;
                             int numDone;
                             List<SlaveTC> errorList = new List<SlaveTC>();
@@ -833,7 +831,6 @@ namespace GardeMex {
                         delegate() {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
-                            StringBuilder sb = new StringBuilder();
                             int numParsed;
                             int numDone;
                             List<SlaveTC> errorList = new List<SlaveTC>();
@@ -915,7 +912,6 @@ namespace GardeMex {
                         delegate() {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
-                            StringBuilder sb = new StringBuilder();
                             int numLoaded;
                             int numDone;
                             List<SlaveTC> errorList = new List<SlaveTC>();
@@ -998,10 +994,10 @@ namespace GardeMex {
                             StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
-                            // chipGroupZero holds the three-character prefix of the first valid
+                            // firstChipGroup holds the three-character prefix of the first valid
                             // barcode. It stays null when no unit reported one, and then no
                             // incompatibility can be raised.
-                            string chipGroupZero = null;
+                            string firstChipGroup = null;
                             bool chipsIncompatible = false;
 
                             // Barcodes and statuses are wiped before polling, so only fresh
@@ -1037,12 +1033,12 @@ namespace GardeMex {
                                             // in the compatibility check; null or other lengths
                                             // are skipped. The first prefix seen becomes the
                                             // reference, and any later prefix that differs marks
-                                            // the set incompatible. chipGroupZero and
+                                            // the set incompatible. firstChipGroup and
                                             // chipsIncompatible survive across polling passes.
                                             if (slave.ChipBarcode != null && slave.ChipBarcode.Length == 10) {
-                                                if (chipGroupZero == null) {
-                                                    chipGroupZero = slave.ChipBarcode.Substring(0, 3);
-                                                } else if (chipGroupZero != slave.ChipBarcode.Substring(0, 3)) {
+                                                if (firstChipGroup == null) {
+                                                    firstChipGroup = slave.ChipBarcode.Substring(0, 3);
+                                                } else if (firstChipGroup != slave.ChipBarcode.Substring(0, 3)) {
                                                     chipsIncompatible = true;
                                                 }
                                             }
@@ -1064,9 +1060,9 @@ namespace GardeMex {
                                     numLoaded++;
                                     numDone++;
                                     if (context.CurrentBarcode != null && context.CurrentBarcode.Length == 10) {
-                                        if (chipGroupZero == null) {
-                                            chipGroupZero = context.CurrentBarcode.Substring(0, 3);
-                                        } else if (chipGroupZero != context.CurrentBarcode.Substring(0, 3)) {
+                                        if (firstChipGroup == null) {
+                                            firstChipGroup = context.CurrentBarcode.Substring(0, 3);
+                                        } else if (firstChipGroup != context.CurrentBarcode.Substring(0, 3)) {
                                             chipsIncompatible = true;
                                         }
                                     }
@@ -1084,7 +1080,7 @@ namespace GardeMex {
                                     // reports Loaded. Every locked slave and the master are then
                                     // listed as in error, and the description is a fixed sentence rather
                                     // than BuildSlavesError.
-                                    if (chipsIncompatible && chipGroupZero != null) {
+                                    if (chipsIncompatible && firstChipGroup != null) {
                                         foreach (SlaveTC slave in context.groupMaster.Slaves) {
                                             if (slave.RequestLock && !errorList.Contains(slave)) {
                                                 errorList.Add(slave);
@@ -1131,7 +1127,6 @@ namespace GardeMex {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
                             int numUnloaded, numDone;
-                            StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
 
@@ -1217,7 +1212,6 @@ namespace GardeMex {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
                             int numUnloaded, numDone;
-                            StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
 
@@ -1333,7 +1327,6 @@ namespace GardeMex {
                             int tries = 0;
                             int numSlaves = (int)context["ChipCount"];
                             int numLoaded, numDone;
-                            StringBuilder sb = new StringBuilder();
                             List<SlaveTC> errorList = new List<SlaveTC>();
                             bool masterInErrorList = false;
                             // This reads what the failed load verification stored. The cast

@@ -1,9 +1,4 @@
-using System;
 using StateMachine;
-using System.Windows.Forms;
-using System.Threading;
-using ZaltaDex;
-using System.Net.NetworkInformation;
 
 namespace GardeMex
 {
@@ -102,7 +97,7 @@ namespace GardeMex
             protocolIOErrorScreen, editProtocolName, confirmProtocolSave, protocolSynchronizingScreen, protocolSynchronizationDone,
             editProtocolTags, addProtocolTags, addProtocolSubTags, createProtocolTag, createProtocolSubTag,
             editProtocolHoldingTemp, clearProtocolHoldingTemp, editProtocolNamePropertiesScreen, savingProtocolsScreen,
-            savingProtocolErrorScreen, prtocolSavedScreen;
+            savingProtocolErrorScreen, protocolSavedScreen;
 
         // Manual control screen states
         State confirmManualControlScreen, manualControlScreen, manualControlErrorScreen, editManualTempScreen,
