@@ -438,7 +438,7 @@ namespace FirmwareInterface
         /// Table 1 is used first; if it gives over 50 C, table 2 is used. Uniformity compensation
         /// is not applied here.
         /// </summary>
-        public double GetThermistorCalibratedValueDirectlyFromCoffeficients(int sensorIndex, double rawValue)
+        public double GetThermistorCalibratedValueDirectlyFromCoefficients(int sensorIndex, double rawValue)
         {
             // This path takes the log of the raw count directly, not through
             // GetLogThermistorValue.
@@ -490,13 +490,13 @@ namespace FirmwareInterface
             SetDataStreamOff(true);
             DateTime date;
             int nbPoints, serialNo, sensorType, savedDataType;
-            int uniformCompenstationType;
+            int uniformCompensationType;
             int saCompensationType;
             string IHSType = "";
             LoadCalibrationInfo(
                 out nbPoints,
                 out date, out serialNo, out sensorType,
-                out savedDataType, out IHSType, out uniformCompenstationType, out saCompensationType);
+                out savedDataType, out IHSType, out uniformCompensationType, out saCompensationType);
 
             conf.CalibrationDate = date;
             // The board always has 16 channels; EEPROM layout offsets below depend on this count.
@@ -505,7 +505,7 @@ namespace FirmwareInterface
             conf.SerialNumber = serialNo;
             conf.SavedDataType = savedDataType;
             conf.IHSType = IHSType;
-            conf.UniformityCompensationType = uniformCompenstationType;
+            conf.UniformityCompensationType = uniformCompensationType;
             conf.SACompensationType = saCompensationType;
 
             if (conf.SavedDataType == (int)SavedDataType.Coefficients)
@@ -626,14 +626,14 @@ namespace FirmwareInterface
             serialNo = info[7];
 
             var index = 8;
-            var IHSlenght = info[index];
+            var IHSLength = info[index];
             IHSType = "";
             // this parameter introduced in rev3
             if (isRev3)
             {
-                char[] desc = new char[IHSlenght];
+                char[] desc = new char[IHSLength];
                 index = index + 1;
-                for (int i = 0; i < IHSlenght; i++)
+                for (int i = 0; i < IHSLength; i++)
                 { desc[i] = (char)info[index]; index = index + 1; }
                 IHSType = new string(desc);
             }
@@ -828,7 +828,7 @@ namespace FirmwareInterface
         /// <summary>
         /// Writes the header in the rev3 layout, always with the magic at 28..31.
         /// </summary>
-        public void SaveCalibrationInfo(int nbPoints, DateTime date, int sensortype, int sensorser, int savedDataType, string IHSType, int uniformCompenstationType, int saCompensationType)
+        public void SaveCalibrationInfo(int nbPoints, DateTime date, int sensortype, int sensorser, int savedDataType, string IHSType, int uniformCompensationType, int saCompensationType)
         {
             byte[] info = new byte[32];
             info[0] = (byte)nbPoints;
@@ -858,7 +858,7 @@ namespace FirmwareInterface
                 index = index + 1;
             }
 
-            info[index] = (byte)uniformCompenstationType;
+            info[index] = (byte)uniformCompensationType;
             index = index + 1;
             info[index] = (byte)saCompensationType;
 
@@ -1212,7 +1212,7 @@ namespace FirmwareInterface
                 {
                     if (configuration.SavedDataType == (int)SavedDataType.Coefficients && configuration.CalibCoffTable1.Count == configuration.SensorCount && configuration.CalibCoffTable2.Count == configuration.SensorCount)
                     {
-                        e.Temperatures[index] = GetThermistorCalibratedValueDirectlyFromCoffeficients(index, raw);
+                        e.Temperatures[index] = GetThermistorCalibratedValueDirectlyFromCoefficients(index, raw);
                     }
                     else if (configuration.SavedDataType == (int)SavedDataType.CalDataTable)
                     {
