@@ -45,7 +45,7 @@ namespace GardeMex
                 case ScreenStates.AutoCalibrateStart:
                     sb.Append("Connect the temperature test fixture, place it on the tray, close the cover and press \"CONTINUE\".");
                     break;
-                case ScreenStates.AutoCalibrateExcute:
+                case ScreenStates.AutoCalibrateExecute:
                     sb.AppendFormat("Point {0}/{1}: {2} C\n", calInfo.CurrentIndex + 1, calInfo.DefaultTemps.Length,
                         calInfo.DefaultTemps[Math.Min(calInfo.CurrentIndex, calInfo.DefaultTemps.Length - 1)]);
                     sb.AppendLine(context.AutoCalStatus);

@@ -96,7 +96,7 @@ namespace GardeMex
 					case ProtocolRunStatus.Running:
 						// While running, abort goes through a pause first.
 						abortTriggerEvent = GUIEvents.PauseAndAbortProtocol;
-						pauseTriggerEvent = GUIEvents.PausesProtocol;
+						pauseTriggerEvent = GUIEvents.PauseProtocol;
 						enabled = true;
 						break;
 

@@ -81,7 +81,7 @@ namespace GardeMex
         CalibrateEnd,
         CalibrateError,
         AutoCalibrateStart,
-        AutoCalibrateExcute,
+        AutoCalibrateExecute,
         AutoCalibrateEnd,
         AutoCalibrateError
     }

@@ -781,7 +781,7 @@ namespace GardeMex
                 waitTemperatureTimeOutMs = (int)(context.SoftwareConfiguration.GetDecimalValue("WaitTemperatureTimeOutSecs") * 1000);
                 SaveSoftwareConfiguration();
             }
-            context.Executor.SetTemperatuerTimerWatchDog.DueTime = waitTemperatureTimeOutMs;
+            context.Executor.SetTemperatureTimerWatchdog.DueTime = waitTemperatureTimeOutMs;
         }
 
         public virtual void LoadRampRatesConfiguration()

@@ -78,7 +78,7 @@ namespace GardeMex
         public static string LoadInstruction = "LOAD_INSTRUCTION";
         public static string InstructionLoadError = "INSTRUCTION_LOAD_ERROR";
         public static string NoInstruction = "NO_INSTRUCTION";
-        public static string InstrunctionWaitTimeout = "WAIT_INSTRUCTION_TIMEOUT";
+        public static string InstructionWaitTimeout = "WAIT_INSTRUCTION_TIMEOUT";
         public static string WaitDone = "WAIT_DONE";
         //
         // Running events
@@ -114,7 +114,7 @@ namespace GardeMex
         /// <summary>
         /// Not the same event as GUIEvents.ResumeProtocol, whose value is GUI_RESUME_PROTOCOL.
         /// </summary>
-        public static string ResumeProtocole = "RESUME_PROTOCOL";
+        public static string ResumeProtocol = "RESUME_PROTOCOL";
         public static string ProtocolEnded = "PROTOCOL_ENDED";
     }
 
@@ -152,7 +152,7 @@ namespace GardeMex
         public static string AbortProtocol = "GUI_ABORT_PROTOCOL";
         public static string PauseAndAbortProtocol = "GUI_PAUSE_AND_ABORT_PROTOCOL";
         public static string ResumeProtocol = "GUI_RESUME_PROTOCOL";
-        public static string PausesProtocol = "GUI_PAUSE_PROTOCOL";
+        public static string PauseProtocol = "GUI_PAUSE_PROTOCOL";
         public static string GotoExperimentScreen = "GUI_GOTO_PROTOCOLS_SCREEN";
 
         public static string Tools = "GUI_TOOL";

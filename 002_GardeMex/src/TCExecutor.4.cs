@@ -421,7 +421,7 @@ namespace GardeMex
 			
 			// Pause only sets the request flag. The TC side answers with TCPaused, which moves on
 			// to pausedScreen.
-			t = new Transition(runningScreen, pausingScreen, GUIEvents.PausesProtocol);
+			t = new Transition(runningScreen, pausingScreen, GUIEvents.PauseProtocol);
 			t.TransitionActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Request pause protocol", delegate { context.IsPauseRequested = true; })));
 			guiOn.Transitions.Add(t);
 			guiOn.Transitions.Add(new Transition(pausingScreen, pausedScreen, TCEvents.TCPaused));
@@ -1242,7 +1242,7 @@ namespace GardeMex
 			// The session object is stored under ActiveCalibrationInfo before auto calibration
 			// starts, because the end transition reads it back from the context. InitAutoCal runs
 			// before RunAutoCal.
-			autoCalibrationExecuteScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Show auto calibration execute", delegate { ActiveHardwareCalibrationInfo info = new ActiveHardwareCalibrationInfo(context.HardwareConfiguration); context["ActiveCalibrationInfo"] = info; guiEnv.SwitchScreen(Screens.AutoCalibrationScreen, ScreenStates.AutoCalibrateExcute);  env.InitAutoCal();  env.RunAutoCal(); })));
+			autoCalibrationExecuteScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Show auto calibration execute", delegate { ActiveHardwareCalibrationInfo info = new ActiveHardwareCalibrationInfo(context.HardwareConfiguration); context["ActiveCalibrationInfo"] = info; guiEnv.SwitchScreen(Screens.AutoCalibrationScreen, ScreenStates.AutoCalibrateExecute);  env.InitAutoCal();  env.RunAutoCal(); })));
 			// The exit action stops the auto calibration timer on every way out of this screen:
 			// abort, error or done. Entry to the error and end screens also stops it.
 			autoCalibrationExecuteScreen.ExitActions.Add(new CommandAction(guiEnv, new DelegateCommand("Stop Autocal Timer", delegate { env.StopAutocal();})));

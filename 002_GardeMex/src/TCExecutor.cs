@@ -45,7 +45,7 @@ namespace GardeMex
         /// Read-only access to the set-temperature watchdog timer, so callers can reach it without
         /// reassigning the field.
         /// </summary>
-        public TimerStateMachine SetTemperatuerTimerWatchDog { get { return setTemperatureTimerWatchdog; } }
+        public TimerStateMachine SetTemperatureTimerWatchdog { get { return setTemperatureTimerWatchdog; } }
         // TC Events
         TriggerEvent reboot, majorError, bootDone;
         TriggerEvent unload;
