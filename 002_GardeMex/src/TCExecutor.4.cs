@@ -366,7 +366,7 @@ namespace GardeMex
 			// run was not aborted; mail failures are swallowed so completion always continues. The
 			// run count is incremented for every arrival, aborted runs included. When the protocol
 			// has a holding temperature, the hold state is saved before the screen switches.
-			runCompleteScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand("Show run done screen", delegate {if(context.CurrentGroupMode != GroupMode.Slave && !context.IsAbortRequested) try { context.SendNotificationMail(); } catch {}; context.IncrementProtocolRunCount();Logger.Log.Append(LogEventLevel.Information, string.Format("Protocol {0} ended at {1}", context.CurrentProtocol.Name, DateTime.Now)); if(context.CurrentProtocol.HoldingTemperature.HasValue) { context.QUAROTO.SaveHoldingTcState(context.CurrentProtocol.HoldingTemperature.Value); Logger.Log.Append(LogEventLevel.Information, string.Format("Starting temperature hold at {0}C", context.CurrentProtocol.HoldingTemperature.Value)); } context.SoundManager.Play(SoundEventType.EndProtocol); guiEnv.SwitchScreen(Screens.RunComplete); })));
+			runCompleteScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand("Show run done screen", delegate {if(context.CurrentGroupMode != GroupMode.Slave && !context.IsAbortRequested) try { context.SendNotificationMail(); } catch {}; context.IncrementProtocolRunCount();Logger.Log.Append(LogEventLevel.Informational, string.Format("Protocol {0} ended at {1}", context.CurrentProtocol.Name, DateTime.Now)); if(context.CurrentProtocol.HoldingTemperature.HasValue) { context.QUAROTO.SaveHoldingTcState(context.CurrentProtocol.HoldingTemperature.Value); Logger.Log.Append(LogEventLevel.Informational, string.Format("Starting temperature hold at {0}C", context.CurrentProtocol.HoldingTemperature.Value)); } context.SoundManager.Play(SoundEventType.EndProtocol); guiEnv.SwitchScreen(Screens.RunComplete); })));
 
 		
 			//Confirm run
@@ -417,7 +417,7 @@ namespace GardeMex
 			guiOn.Transitions.Add(new Transition(protocolParseErrorScreen, experimentScreen, GUIEvents.GotoExperimentScreen));
 			
 			//Running screen
-			runningScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Show running screen", delegate { Logger.Log.Append(LogEventLevel.Information, string.Format("Protocol {0} started at {1}", context.CurrentProtocol.Name, DateTime.Now)); guiEnv.SwitchScreen(Screens.ExperimentRunning); })));
+			runningScreen.EntryActions.Add(new CommandAction(guiEnv, new DelegateCommand( "Show running screen", delegate { Logger.Log.Append(LogEventLevel.Informational, string.Format("Protocol {0} started at {1}", context.CurrentProtocol.Name, DateTime.Now)); guiEnv.SwitchScreen(Screens.ExperimentRunning); })));
 			
 			// Pause only sets the request flag. The TC side answers with TCPaused, which moves on
 			// to pausedScreen.

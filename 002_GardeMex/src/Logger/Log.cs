@@ -52,7 +52,7 @@ namespace Logger
 
         public static void Append(string message)
         {
-            Append(LogEventLevel.Information, message);
+            Append(LogEventLevel.Informational, message);
         }
 
         public static void AppendError(string message)

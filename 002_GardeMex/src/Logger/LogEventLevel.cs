@@ -8,8 +8,7 @@ namespace Logger
         Verbose,
         Debug,
         Detail,
-        Information,
-        Informational = Information,
+        Informational,
         Error
     }
 }
