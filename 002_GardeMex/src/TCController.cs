@@ -288,9 +288,9 @@ namespace GardeMex
                     // 0.646*14.7 - 0.0647 = 9.4315, and the threshold is 14.7 -
                     // 9.4315*(14.7-7)/9.2 ≈ 6.81. A lower reading means stronger vacuum, so Load
                     // and the auto-cal check both need a reading below this value.
-                    decimal m_new = ((decimal)646 / (decimal)1000) * this.ambientAirPressure - ((decimal)647 / (decimal)10000);
-                    decimal delta_desired = (decimal)9.2;
-                    this.vacuumThreshold = this.ambientAirPressure - m_new * ((decimal)14.7 - this.context.HardwareConfiguration.VacuumThreshold) / delta_desired;
+                    decimal m_new = (646M / 1000M) * this.ambientAirPressure - (647M / 10000M);
+                    decimal delta_desired = 9.2M;
+                    this.vacuumThreshold = this.ambientAirPressure - m_new * (14.7M - this.context.HardwareConfiguration.VacuumThreshold) / delta_desired;
                     this.context.VacuumThreshold = this.vacuumThreshold;
                     Logger.Log.Append(Logger.LogEventLevel.Debug, string.Format("Ambient air pressure is {0}psi ({2}kPa) - Calculated vacuum threshold is {1}psi ({3}kPa)", this.ambientAirPressure, this.vacuumThreshold,
                     TCContext.FormatTokPa(this.ambientAirPressure), TCContext.FormatTokPa(this.vacuumThreshold)));

@@ -1450,7 +1450,7 @@ namespace GardeMex
 			                                          		// the heater already has a recorded point at exactly
 			                                          		// T, that recorded correction replaces the
 			                                          		// prediction.
-			                                          		heater.CurrentCorrection = heater.A * (targetTemp - (decimal)35.0) * (targetTemp - (decimal)35.0) + heater.B * (targetTemp - (decimal)35.0) + heater.C;
+			                                          		heater.CurrentCorrection = heater.A * (targetTemp - 35M) * (targetTemp - 35M) + heater.B * (targetTemp - 35M) + heater.C;
 				                                          		for(int i = 0; i < heater.Temps.Count; i++)
 				                                          		{
 				                                          			if(heater.Temps[i] == targetTemp)
@@ -1462,7 +1462,7 @@ namespace GardeMex
 				                                          // TempValidator.DefaultTemp is set to the target so
 				                                          // the reading prompt on Next can offer it.
 				                                          info.AmbientTemp = env.ReadAmbientTemp();
-				                                          env.SetTemperature(info.DefaultTemps[info.CurrentIndex], (decimal)3.0);
+				                                          env.SetTemperature(info.DefaultTemps[info.CurrentIndex], 3M);
 				                                          context.TempValidator.DefaultTemp = info.DefaultTemps[info.CurrentIndex];
 				                                          guiEnv.SwitchScreen(Screens.CalibrationScreen, ScreenStates.CalibrateSetTempDone);})));
 			calibrationScreensOn.Transitions.Add(new Transition(calibrationSetTempScreen, calibrationSetTempScreenStart, GUIEvents.Back));
